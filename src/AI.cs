@@ -289,9 +289,9 @@ public class AI : Base.BaseMonoBehaviour
                     tile = Game.TileLogic.instance.GetTile(i, j);
 
                     // Store tile
-                    if (tile != null && tile.type == TileType.WATER_AVAILABLE && (tile.IsConnected()))
+                    if (tile != null && tile.type == TileType.WATER_AVAILABLE && (tile.IsConnected(true)))
                     {
-                        success = tile.Build(Game.TileType.WATER_EXTRACTOR);
+                        success = tile.Build(Game.TileType.WATER_EXTRACTOR, null, tile);
                         // Set even when Build fails, so a refused build on a connected tile also
                         // skips laying roots this cycle.
                         rootConnected = true;
@@ -310,8 +310,8 @@ public class AI : Base.BaseMonoBehaviour
 
                         // Empty tile and not enemy connected
                         if (tile != null
-                                && tile.IsConnected()
-                                && tile.type == TileType.NONE)
+                                && tile.IsConnected(true)
+                                && tile.type == TileType.EMPTY)
                         {
                             // Look the closest spot to a waterTile position
                             for (int p = 0; p < waterTiles.Count; p++)
@@ -335,7 +335,7 @@ public class AI : Base.BaseMonoBehaviour
             {
                 // If no connected empty tile was found, selectPosition is still (0,0) and roots
                 // are attempted at that corner.
-                Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j).Build(Game.TileType.ROOTS);
+                Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j).Build(Game.TileType.ROOTS, null, Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j));
             }
         }
 
@@ -365,9 +365,9 @@ public class AI : Base.BaseMonoBehaviour
                     tile = Game.TileLogic.instance.GetTile(i, j);
 
                     // Store tile
-                    if (tile != null && tile.type == TileType.NUTRIENT_AVAILABLE && (tile.IsConnected()))
+                    if (tile != null && tile.type == TileType.NUTRIENT_AVAILABLE && (tile.IsConnected(true)))
                     {
-                        success = tile.Build(Game.TileType.NUTRIENT_EXTRACTOR);
+                        success = tile.Build(Game.TileType.NUTRIENT_EXTRACTOR, null, tile);
                         rootConnected = true;
                     }
                 }
@@ -384,8 +384,8 @@ public class AI : Base.BaseMonoBehaviour
 
                         // Empty tile and not enemy connected
                         if (tile != null
-                                && tile.IsConnected()
-                                && tile.type == TileType.NONE)
+                                && tile.IsConnected(true)
+                                && tile.type == TileType.EMPTY)
                         {
                             // Look the closest spot to a nutrientTile position
                             for (int p = 0; p < nutrientTiles.Count; p++)
@@ -407,7 +407,7 @@ public class AI : Base.BaseMonoBehaviour
             //// If no done, build selected spot ////
             if (!success && !rootConnected)
             {
-                Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j).Build(Game.TileType.ROOTS);
+                Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j).Build(Game.TileType.ROOTS, null, Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j));
             }
         }
 
@@ -437,9 +437,9 @@ public class AI : Base.BaseMonoBehaviour
                     tile = Game.TileLogic.instance.GetTile(i, j);
 
                     // Store tile
-                    if (tile != null && tile.type == TileType.SEEDER_AVAILABLE && (tile.IsConnected()))
+                    if (tile != null && tile.type == TileType.SEEDER_AVAILABLE && (tile.IsConnected(true)))
                     {
-                        success = tile.Build(Game.TileType.SEEDER);
+                        success = tile.Build(Game.TileType.SEEDER, null, tile);
                         rootConnected = true;
                     }
                 }
@@ -456,8 +456,8 @@ public class AI : Base.BaseMonoBehaviour
 
                         // Empty tile and not enemy connected
                         if (tile != null
-                                && tile.IsConnected()
-                                && tile.type == TileType.NONE)
+                                && tile.IsConnected(true)
+                                && tile.type == TileType.EMPTY)
                         {
                             // Look the closest spot to a seedTile position
                             for (int p = 0; p < seedTiles.Count; p++)
@@ -479,7 +479,7 @@ public class AI : Base.BaseMonoBehaviour
             //// If no done, build selected spot ////
             if (!success && !rootConnected)
             {
-                Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j).Build(Game.TileType.ROOTS);
+                Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j).Build(Game.TileType.ROOTS, null, Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j));
             }
         }
 
@@ -511,17 +511,17 @@ public class AI : Base.BaseMonoBehaviour
         float minDistance = 1000;
         Tile tile = TileLogic.instance.GetTile(target.ActualPosition.i, target.ActualPosition.j);
 
-        if (tile != null && tile.IsConnected())
+        if (tile != null && tile.IsConnected(true))
         {
             rootConnected = true;
 
             if (target.expandingAttack)
             {
-                success = TileLogic.instance.GetTile(target.ActualPosition.i, target.ActualPosition.j).Build(Game.TileType.BARRACKS);
+                success = tile.Build(Game.TileType.BARRACKS, null, tile);
             }
             else
             {
-                success = TileLogic.instance.GetTile(target.ActualPosition.i, target.ActualPosition.j).Build(Game.TileType.PROTECTOR);
+                success = tile.Build(Game.TileType.PROTECTOR, null, tile);
             }
             
             // If build success then tell the protector
@@ -548,8 +548,8 @@ public class AI : Base.BaseMonoBehaviour
 
                     // Empty tile and not enemy connected
                     if (tile != null
-                            && tile.IsConnected()
-                            && tile.type == TileType.NONE)
+                            && tile.IsConnected(true)
+                            && tile.type == TileType.EMPTY)
                     {
                         float distance = Mathf.Sqrt(Mathf.Pow(i - target.ActualPosition.i, 2) + Mathf.Pow(j - target.ActualPosition.j, 2));
 
@@ -567,7 +567,7 @@ public class AI : Base.BaseMonoBehaviour
         if(!success && !rootConnected)
         {
             //// If no done, build selected spot ////
-            Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j).Build(Game.TileType.ROOTS);
+            Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j).Build(Game.TileType.ROOTS, null, Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j));
         }
     }
 

@@ -48,7 +48,7 @@ public class Protector {
 			for(int j=0; j<TileLogic.instance.tiles[i].Length && !built; j++)
 			{				
 				tile = TileLogic.instance.GetTile(i, j);
-				if(tile!=null && tile.IsConnected(true) && tile.type == Game.Tile.Type.Free)
+				if(tile!=null && tile.IsConnected(true) && tile.type == Game.TileType.EMPTY)
 				{
 					float newDist = Mathf.Sqrt(Mathf.Pow((i-db.parentTile.posX),2) + Mathf.Pow((j-db.parentTile.posY),2));
 					if(newDist < shortestDist)
@@ -94,7 +94,7 @@ public class Protector {
 		newPosition.i = position.i;
 		newPosition.j = position.j;
 		Game.Tile tile = TileLogic.instance.GetTile(newPosition.i, newPosition.j);
-		if(tile==null || tile.type != Game.Tile.Type.Free || !tile.inRoad)
+		if(tile==null || tile.type != Game.TileType.EMPTY || !tile.inRoad)
 		{
 			for(int i = -size; i<size && !found; ++i)
 			{
@@ -104,7 +104,7 @@ public class Protector {
 					newPosition.j = position.j + j;
 
 					tile = TileLogic.instance.GetTile(newPosition.i, newPosition.j);
-					if(tile!=null && tile.type == Game.Tile.Type.Free && tile.inRoad)
+					if(tile!=null && tile.type == Game.TileType.EMPTY && tile.inRoad)
 					{
 						found = true;
 						break;
@@ -164,7 +164,7 @@ public class Protector {
 					for(int y=0; y<tile.Length; ++y)
 					{
 						Tile t = tile[y];
-						if(t!=null && t.type == Tile.Type.Free && t.inRoad)
+						if(t!=null && t.type == TileType.EMPTY && t.inRoad)
 						{
 							newPosition.i = t.posX;
 							newPosition.j = t.posY;

@@ -91,8 +91,8 @@ namespace Game
 		public void ShowDescription (TileType type, List<Tile> path)
 		{
 			if (!LevelLogic.instance.hideUI) {
-				// In a classic game the description stays hidden until the tutorial reaches step4.
-				if (!(LevelLogic.instance.IsClassicGame () && (UILogic.instance.canvas.tutorialPanel.stepClassic < TutorialPanelLogic.TutorialStepClassic.step4))) {
+				// In a classic game the description stays hidden until the tutorial reaches GATHER.
+				if (!(LevelLogic.instance.IsClassicGame () && (UILogic.instance.canvas.tutorialPanel.stepClassic < TutorialStepClassic.GATHER))) {
 					if (currentTile != null) {
 						// Only the protector shows a range circle; any other type hides it.
 						if (type == TileType.PROTECTOR)

@@ -99,13 +99,13 @@ namespace Game
                         bool heavy = interval % LevelLogic.instance.config.darkBarracks_heavyInterval == 0;
                         if (heavy)
                         {
-                            DarkHeavy soldier = UnitLogic.instance.GetDarkHeavy();
+                            DarkHeavy soldier = UnitLogic.instance.GetDarkHeavy(false);
                             soldier.transform.position = new Vector3(transform.position.x, transform.position.y - 0.2f, soldier.transform.position.z);
                             soldier.standingTile = parentTile;
                         }
                         else
                         {
-                            DarkSoldier soldier = UnitLogic.instance.GetDarkSoldier();
+                            DarkSoldier soldier = UnitLogic.instance.GetDarkSoldier(false);
                             soldier.transform.position = new Vector3(transform.position.x, transform.position.y - 0.2f, soldier.transform.position.z);
                             soldier.standingTile = parentTile;
                         }
@@ -129,9 +129,9 @@ namespace Game
                                 // starts from an empty tile.
                                 if (tileToExpand.type != TileType.EMPTY)
                                 {
-                                    tileToExpand.TransformTileTo(TileType.EMPTY);
+                                    tileToExpand.TransformTileTo(TileType.EMPTY, false);
                                 }
-                                tileToExpand.TransformTileTo(TileType.DARK_BARRACKS);
+                                tileToExpand.TransformTileTo(TileType.DARK_BARRACKS, false);
                                 DarkBarracks dbt = tileToExpand.GetComponent<DarkBarracks>();
                                 // The copy shares this marker, which keeps the count across every
                                 // barracks in the group.

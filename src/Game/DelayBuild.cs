@@ -42,7 +42,7 @@ namespace Game
                         if (delay.time < 0)
                         {
                             wait = 0;
-                            delay.tile.TransformTileTo(delay.type);
+                            delay.tile.TransformTileTo(delay.type, false);
                             if (r == null)
                             {
                                 r = new List<DelayBuildElement>();
@@ -79,7 +79,7 @@ namespace Game
                 foreach (DelayBuildElement delay in list)
                 {
                     // DEVOLVER MATTER //
-                    MapResources m = ResourceLogic.instance.GetCost(delay.type);
+                    MapResources m = ResourceLogic.instance.GetCost(delay.type, null, null);
                     ResourceLogic.instance.availableResources.seeds += m.seeds;
                     ResourceLogic.instance.availableResources.water += m.water;
                     ResourceLogic.instance.availableResources.nutrients += m.nutrients;

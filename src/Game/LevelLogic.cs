@@ -577,7 +577,7 @@ namespace Game
             // second wait.
             if (!hideUI)
             {
-                TileLogic.instance.sageTile.TransformTileTo(TileType.SAGE);
+                TileLogic.instance.sageTile.TransformTileTo(TileType.SAGE, false);
                 UILogic.instance.PlaySound("build");
 
                 yield return new WaitForSeconds(1f);
@@ -746,7 +746,7 @@ namespace Game
 
                 if (Input.GetKeyDown(KeyCode.Space))
                 {
-                    TileLogic.instance.sageTile.TransformTileTo(TileType.SAGE);
+                    TileLogic.instance.sageTile.TransformTileTo(TileType.SAGE, false);
                     UILogic.instance.PlaySound("build");
                 }
 

@@ -735,13 +735,13 @@ namespace Game
                     selectedGameMode = GameMode.DEFEND_NORMAL;
                     gameModeObjective1Text.text = TextLogic.instance.GameMode_Objective_Defend_Main.GetText();
                     gameModeObjective2Text.text = TextLogic.instance.GameMode_Objective_Defend_Bonus_1.GetText();
-                    gameModeObjective3Text.text = TextLogic.instance.GameMode_Objective_Defend_Bonus_2.GetText().Replace("$1", LevelLogic.instance.config.bonus_timeNormal.ToString());
+                    gameModeObjective3Text.text = TextLogic.instance.GameMode_Objective_Defend_Bonus_2.GetText().Replace("$1", LevelLogic.instance.config.bonus_timeDefendNormal.ToString());
                     break;
                 case 3:
                     selectedGameMode = GameMode.ATTACK_NORMAL;
                     gameModeObjective1Text.text = TextLogic.instance.GameMode_Objective_Attack_Main.GetText();
                     gameModeObjective2Text.text = TextLogic.instance.GameMode_Objective_Attack_Bonus_1.GetText();
-                    gameModeObjective3Text.text = TextLogic.instance.GameMode_Objective_Attack_Bonus_2.GetText().Replace("$1", LevelLogic.instance.config.bonus_timeNormal.ToString());
+                    gameModeObjective3Text.text = TextLogic.instance.GameMode_Objective_Attack_Bonus_2.GetText().Replace("$1", LevelLogic.instance.config.bonus_timeAttackNormal.ToString());
                     break;
                 default:
                     selectedGameMode = GameMode.NORMAL;
@@ -786,13 +786,13 @@ namespace Game
                     selectedGameMode = GameMode.DEFEND_HARD;
                     gameModeObjective1Text.text = TextLogic.instance.GameMode_Objective_Defend_Main.GetText();
                     gameModeObjective2Text.text = TextLogic.instance.GameMode_Objective_Defend_Bonus_1.GetText();
-                    gameModeObjective3Text.text = TextLogic.instance.GameMode_Objective_Defend_Bonus_2.GetText().Replace("$1", LevelLogic.instance.config.bonus_timeHard.ToString());
+                    gameModeObjective3Text.text = TextLogic.instance.GameMode_Objective_Defend_Bonus_2.GetText().Replace("$1", LevelLogic.instance.config.bonus_timeDefendHard.ToString());
                     break;
                 case 3:
                     selectedGameMode = GameMode.ATTACK_HARD;
                     gameModeObjective1Text.text = TextLogic.instance.GameMode_Objective_Attack_Main.GetText();
                     gameModeObjective2Text.text = TextLogic.instance.GameMode_Objective_Attack_Bonus_1.GetText();
-                    gameModeObjective3Text.text = TextLogic.instance.GameMode_Objective_Attack_Bonus_2.GetText().Replace("$1", LevelLogic.instance.config.bonus_timeHard.ToString());
+                    gameModeObjective3Text.text = TextLogic.instance.GameMode_Objective_Attack_Bonus_2.GetText().Replace("$1", LevelLogic.instance.config.bonus_timeAttackHard.ToString());
                     break;
                 default:
                     selectedGameMode = GameMode.HARD;

@@ -79,8 +79,8 @@ namespace Game
 
 		private void Shoot(GameElement g)
 		{
-			// The PROTECTOR type fires the small bullet; any other type gets the big one.
-			Bullet b = UnitLogic.instance.GetBullet(parentTile.type == TileType.PROTECTOR ? BulletType.PROTECTORBULLET : BulletType.PROTECTORBIGBULLET);
+			// The PROTECTOR type fires the protector bullet; a purifier gets the PURIFY one.
+			Bullet b = UnitLogic.instance.GetBullet(parentTile.type == TileType.PROTECTOR ? BulletType.PROTECTOR : BulletType.PURIFY);
 			b.transform.position = new Vector3(parentTile.bulletTarget.transform.position.x,parentTile.bulletTarget.transform.position.y,b.transform.position.z);
 			b.target = g;
 			b.parent = parentTile;

@@ -69,7 +69,8 @@ namespace Game
 		}
 
 		public bool HaveEnoughToBuyTile(TileType type, List<Tile> path, Tile tileToBuild){
-			return true;
+			MapResources cost = GetCost(type, path, tileToBuild);
+			return cost.seeds <= availableResources.seeds && cost.water <= availableResources.water && cost.nutrients <= availableResources.nutrients;
 		}
 
 		public MapResources GetCost(TileType type, List<Tile> path, Tile tileToBuild){
@@ -129,9 +130,9 @@ namespace Game
 				MapResources resources = GetCost (type, path, tileToBuild); 
 
 				if (resources != null) {
-					availableResources.seeds += resources.seeds;
-					availableResources.water += resources.water;
-					availableResources.nutrients += resources.nutrients;
+					availableResources.seeds -= resources.seeds;
+					availableResources.water -= resources.water;
+					availableResources.nutrients -= resources.nutrients;
 					return true;
 				}
 

@@ -222,6 +222,7 @@ namespace Game
 				returnData.endStats = LevelLogic.instance.endStats;
 				returnData.darkBarracksSpawned = LevelLogic.instance.darkkBarracksSpawned;
 				returnData.gameTime = LevelLogic.instance.gameTime;
+				returnData.maxSeeders = LevelLogic.instance.maxSeeders;
 
 				if (LevelLogic.instance.IsClassicGame()) {
 					returnData.tutorialStep = (int)UILogic.instance.canvas.tutorialPanel.stepClassic;

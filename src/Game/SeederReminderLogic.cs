@@ -21,7 +21,7 @@ namespace Game {
 			bool condition = LevelLogic.instance.gameStarted;
 			condition = condition && LevelLogic.instance.gameMode != GameMode.HARD;
 			condition = condition && LevelLogic.instance.unlockedStructures.seeders;
-			condition = condition && UILogic.instance.tutorialPanel.step == 7;
+			condition = condition && UILogic.instance.canvas.tutorialPanel.stepClassic == TutorialStepClassic.SEEDER_DIALOG;
 			if (condition) {
 
 				time += Time.deltaTime;

@@ -115,6 +115,11 @@ namespace Game
             fadingIn = false;
         }
 
+        void OnMouseOver()
+        {
+            mouseOver = true;
+        }
+
         void Update()
         {
 

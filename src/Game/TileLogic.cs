@@ -1041,8 +1041,8 @@ namespace Game
             tile.TransformTileTo(TileType.DARK_BARRACKS, false);
 
             db = tile.GetComponent<DarkBarracks>() as DarkBarracks;
-            // Barracks expand in every mode except DARKLINGS.
-            if (LevelLogic.instance.gameMode != GameMode.DARKLINGS)
+            // Barracks expand in every mode except EASY.
+            if (LevelLogic.instance.gameMode != GameMode.EASY)
             {
                 db.expands = true;
             }

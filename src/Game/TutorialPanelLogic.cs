@@ -312,7 +312,7 @@ namespace Game
                 if (!LevelLogic.instance.hideUI)
                 {
                     // What step was ended
-                    if (stepClassic == TutorialStepClassic.ROOTS && TileLogic.instance.tutorialRoot.type != TileType.NONE)
+                    if (stepClassic == TutorialStepClassic.ROOTS && TileLogic.instance.tutorialRoot.type != TileType.EMPTY)
                     {
                         stepClassic = TutorialStepClassic.WATER;
                         HidePanels();
@@ -484,7 +484,7 @@ namespace Game
                         }
 
                         // Need to make the root first
-                        if (!UILogic.instance.canvas.buildMenu.gameObject.activeSelf && TileLogic.instance.tutorialRoot2.type == TileType.NONE)
+                        if (!UILogic.instance.canvas.buildMenu.gameObject.activeSelf && TileLogic.instance.tutorialRoot2.type == TileType.EMPTY)
                         {
                             SetArrowPosition(TileLogic.instance.tutorialNutrients.transform.position);
                             nutrientsArrow.TransitionOut();
