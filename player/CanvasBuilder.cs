@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Base;
 using Game;
 using UnityEngine;
@@ -47,7 +48,7 @@ namespace Player
             go.AddComponent<BaseTransitionUI>();
             LoadingPanelLogic panel = go.AddComponent<LoadingPanelLogic>();
             AddText("Title", go.transform, "Loading");
-            panel.images = new System.Collections.Generic.List<Image>();
+            panel.images = new List<Image>();
             for (int i = 0; i < 3; i++)
             {
                 panel.images.Add(AddImage("Dot" + i, go.transform));

@@ -118,7 +118,7 @@ namespace Player
                 output.WriteLine("error: no active button " + name);
                 return;
             }
-            button.onClick.Invoke();
+            Call(button.onClick.Invoke);
             Engine.Step();
         }
 
@@ -133,12 +133,25 @@ namespace Player
             if (hovered != null)
             {
                 foreach (IPointerExitHandler handler in hovered.GetComponents<IPointerExitHandler>())
-                    handler.OnPointerExit(null);
+                    Call(() => handler.OnPointerExit(null));
             }
             hovered = target.gameObject;
             foreach (IPointerEnterHandler handler in hovered.GetComponents<IPointerEnterHandler>())
-                handler.OnPointerEnter(null);
+                Call(() => handler.OnPointerEnter(null));
             Engine.Step();
+        }
+
+        /// <summary>Runs a UI callback; like the engine's messages, an exception is printed and the game goes on.</summary>
+        static void Call(Action callback)
+        {
+            try
+            {
+                callback();
+            }
+            catch (Exception e) when (!Engine.throwOnScriptError)
+            {
+                Console.Error.WriteLine(e);
+            }
         }
 
         /// <summary>Clicks a map tile where the camera shows it; the scripts' own input path does the rest.</summary>

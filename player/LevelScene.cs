@@ -82,7 +82,6 @@ namespace Player
 
             UnitLogic units = new GameObject("UnitLogic").AddComponent<UnitLogic>();
             units.prefabBullet = Engine.CreatePrefab("Bullet");
-            units.prefabBullet.AddComponent<SpriteRenderer>();
             units.prefabBullet.AddComponent<Bullet>();
             units.prefabSoldier = UnitPrefab<Soldier>("Soldier", "Friendly");
             units.prefabHeavy = UnitPrefab<Heavy>("Heavy", "Friendly");
@@ -152,7 +151,7 @@ namespace Player
         }
 
         /// <summary>
-        /// A tile: Tile and a collider the size of a tile on the root; the five layers, five roots
+        /// A tile: Tile and a collider on the root; the five layers, five roots
         /// (one per side and the centre) and the bullet target as children.
         /// </summary>
         static GameObject TilePrefab(ConfigUI config)
@@ -171,7 +170,9 @@ namespace Player
             GameObject bulletTarget = Child(root, "BulletTarget");
 
             Tile tile = root.AddComponent<Tile>();
-            root.AddComponent<BoxCollider2D>().size = new Vector2(config.tileSizeX, config.tileSizeY);
+            // Tiles are diamonds laid out half a tile apart: the box inscribed in the diamond (half
+            // the tile each way) keeps a neighbour's collider from covering this tile's centre.
+            root.AddComponent<BoxCollider2D>().size = new Vector2(config.tileSizeX / 2, config.tileSizeY / 2);
             tile.bulletTarget = bulletTarget;
 
             structure.AddComponent<SpriteRenderer>();

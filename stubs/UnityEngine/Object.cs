@@ -144,7 +144,8 @@ namespace UnityEngine
                 {
                     if (!all && (f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)))) continue;
                     object value = f.GetValue(from), copy = CopyValue(value, map);
-                    if (all && copy == value && !(value is Object || value is string) && f.GetValue(to) != null && !f.FieldType.IsValueType) continue;   // a stand-in's own state object stays its own
+                    // a shared object the serializer can't carry (a Dictionary, a helper class) stays the clone's own, as a script's is in Unity
+                    if (copy == value && value != null && !(value is Object || value is string) && !f.FieldType.IsValueType && (!all || f.GetValue(to) != null)) continue;
                     f.SetValue(to, copy);
                 }
             }
