@@ -27,7 +27,7 @@ namespace Player
             {
                 Run(words, output);
             }
-            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+            catch (Exception e) when ((e is FormatException || e is ArgumentException || e is IndexOutOfRangeException) && !Engine.throwOnScriptError)
             {
                 output.WriteLine("error: bad command: " + line.Trim());
             }
