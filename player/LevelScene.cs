@@ -104,6 +104,10 @@ namespace Player
             trail.speed = 2;
             // ParticleLogic.Init hides the stars, so they must not be its child.
             particles.stars = new GameObject("Stars");
+            // GetWinLight sets the sorting order of the renderer on the prefab's root.
+            particles.winLight = Engine.CreatePrefab("WinLight");
+            particles.winLight.AddComponent<ParticleSystem>();
+            particles.winLight.AddComponent<ParticleSystemRenderer>();
 
             ResourceLogic resources = new GameObject("ResourceLogic").AddComponent<ResourceLogic>();
             resources.availableResources = new MapResources();

@@ -79,7 +79,7 @@ namespace Game
                 foreach (DelayBuildElement delay in list)
                 {
                     // DEVOLVER MATTER //
-                    MapResources m = ResourceLogic.instance.GetCost(delay.type, null, null);
+                    MapResources m = ResourceLogic.instance.GetCost(delay.type, null, delay.tile);
                     ResourceLogic.instance.availableResources.seeds += m.seeds;
                     ResourceLogic.instance.availableResources.water += m.water;
                     ResourceLogic.instance.availableResources.nutrients += m.nutrients;

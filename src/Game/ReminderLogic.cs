@@ -64,7 +64,7 @@ namespace Game
         {
             // Drawn three sorting orders above the tile, so the arrow renders over the tile
             // sprite.
-            arr.GetComponentInChildren<SpriteRenderer>().sortingOrder = t.order + 3;
+            arr.GetComponentInChildren<SpriteRenderer>(true).sortingOrder = t.order + 3;
             arr.transform.position = t.transform.position;
             // Alpha is restored to full because a reused arrow may still be faded from its last
             // showing.

@@ -442,6 +442,7 @@ namespace Game
                 statsValid = false;
                 uploadingScore = false;
                 leaderboardQueue = new List<LeaderBoardUnit>();
+                Activate();
             }
         }
         

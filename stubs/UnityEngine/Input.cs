@@ -21,7 +21,8 @@ namespace UnityEngine
         static float scroll;
         static Touch[] touchList = new Touch[0];
 
-        public static Vector3 mousePosition { get; private set; }
+        // Until moved, the mouse rests at the screen's centre, away from the edges.
+        public static Vector3 mousePosition { get; private set; } = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
         public static Vector2 mouseScrollDelta { get { return new Vector2(0, scroll); } }
         public static int touchCount { get { return touchList.Length; } }
         public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
@@ -76,7 +77,7 @@ namespace UnityEngine
             EndFrame();
             held.Clear();
             for (int i = 0; i < 3; i++) buttonHeld[i] = false;
-            mousePosition = Vector3.zero;
+            mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
             touchList = new Touch[0];
         }
     }
