@@ -44,6 +44,8 @@ namespace Player
                 if (!Commands.Execute(line, Console.Out))
                     break;
             }
+            // The end of input closes the game, which writes the player prefs as a quit does.
+            PlayerPrefs.Save();
             return 0;
         }
     }

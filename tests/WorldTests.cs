@@ -39,6 +39,17 @@ namespace Tests
 
         static Camera Cam => Camera.main;
 
+        static Tile At(int x, int y) => TileLogic.instance.GetTile(x, y);
+
+        /// <summary>Taps the tile with the developer key held.</summary>
+        static TileType TapHolding(string key, int x, int y)
+        {
+            Play.Do("down " + key, "tap " + x + " " + y, "up " + key);
+            return At(x, y).type;
+        }
+
+        static int Units(List<GameElement> side) => side.Count(element => element.isUnit);
+
         static Vector3 Hold(string key, float seconds)
         {
             Play.Do("down " + key, "wait " + seconds.ToString(System.Globalization.CultureInfo.InvariantCulture), "up " + key);
@@ -199,7 +210,6 @@ namespace Tests
         public void TheMouseAtAScreenEdgeScrollsTheCamera()
         {
             Running();
-            Play.Do("key Z");
             Vector3 start = Cam.transform.position;
             Play.Do("wait 1");
             Assert.Equal(start, Cam.transform.position);
@@ -212,17 +222,6 @@ namespace Tests
             Assert.True(Cam.transform.position.x > left.x);
             Assert.True(Cam.transform.position.y > left.y);
         }
-
-        static Tile At(int x, int y) => TileLogic.instance.GetTile(x, y);
-
-        /// <summary>Taps the tile with the developer key held.</summary>
-        static TileType TapHolding(string key, int x, int y)
-        {
-            Play.Do("down " + key, "tap " + x + " " + y, "up " + key);
-            return At(x, y).type;
-        }
-
-        static int Units(List<GameElement> side) => side.Count(element => element.isUnit);
 
         [Fact]
         public void DeveloperKeysChangeLanguageResourcesTimeScaleAndZoom()
@@ -389,9 +388,6 @@ namespace Tests
             Assert.InRange(blended, 0.001f, 0.1f);
         }
 
-        static float Distance(Color a, Color b)
-        {
-            return Mathf.Abs(a.r - b.r) + Mathf.Abs(a.g - b.g) + Mathf.Abs(a.b - b.b);
-        }
+        static float Distance(Color a, Color b) => Mathf.Abs(a.r - b.r) + Mathf.Abs(a.g - b.g) + Mathf.Abs(a.b - b.b);
     }
 }

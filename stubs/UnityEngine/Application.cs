@@ -37,7 +37,8 @@ namespace UnityEngine
 
         public static int targetFrameRate { get; set; } = -1;
 
-        public static void Quit() { Engine.quitRequested = true; }
+        // As the engine does on quitting, the player prefs are written to disk.
+        public static void Quit() { Engine.quitRequested = true; PlayerPrefs.Save(); }
 
         // Nothing is rendered: writes a black opaque PNG of the screen's size times superSize.
         public static void CaptureScreenshot(string filename, int superSize = 1)
