@@ -142,17 +142,14 @@ namespace Tests
         public void DefendAndAttackObjectivesShowTheirOwnModesBonusTime()
         {
             Play.Boot();
-            ConfigLevel config = LevelLogic.instance.config;
-            config.bonus_timeAttackNormal = 1210;
-            config.bonus_timeAttackHard = 1510;
             Change(s => s.easyCompleted = s.normalCompleted = s.normalDefendCompleted = s.normalAttackCompleted = true);
             Play.Do("press Lang_en", "press NewGame", "press Defend");
 
             Assert.Contains("Bonus: win in under 900 seconds.", Play.Do("press Normal", "look"));
             Assert.Contains("Bonus: win in under 1200 seconds.", Play.Do("press Hard", "look"));
             Play.Do("press ModeBack", "press Attack");
-            Assert.Contains("Bonus: win in under 1210 seconds.", Play.Do("press Normal", "look"));
-            Assert.Contains("Bonus: win in under 1510 seconds.", Play.Do("press Hard", "look"));
+            Assert.Contains("Bonus: win in under 1080 seconds.", Play.Do("press Normal", "look"));
+            Assert.Contains("Bonus: win in under 1380 seconds.", Play.Do("press Hard", "look"));
         }
 
         [Fact]

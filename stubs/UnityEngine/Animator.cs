@@ -18,10 +18,8 @@ namespace UnityEngine
 
         public void SetInteger(string name, int value) { integers[name] = value; }
 
-        public int GetInteger(string name) => integers.TryGetValue(name, out int value) ? value : 0;
 
         public void SetTrigger(string name) { triggers.Add(name); }
 
-        public void ResetTrigger(string name) { triggers.Remove(name); }
     }
 }

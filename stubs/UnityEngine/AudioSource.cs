@@ -10,7 +10,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public bool mute { get; set; }
         public bool loop { get; set; }
-        public float pitch { get; set; } = 1f;
         public bool playOnAwake { get; set; } = true;
 
         // The last clip given to Play or PlayOneShot, for tests.

@@ -11,12 +11,11 @@ namespace UnityEngine
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public static class Input
     {
-        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
         static readonly bool[] buttonHeld = new bool[3], buttonDown = new bool[3], buttonUp = new bool[3];
         static float scroll;
         static Touch[] touchList = new Touch[0];
@@ -29,23 +28,16 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) { return held.Contains(key) || down.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
         public static bool GetMouseButton(int button) { return buttonHeld[button] || buttonDown[button]; }
         public static bool GetMouseButtonDown(int button) { return buttonDown[button]; }
         public static bool GetMouseButtonUp(int button) { return buttonUp[button]; }
         public static Touch GetTouch(int index) { return touchList[index]; }
 
-        // "Mouse ScrollWheel" is the scroll delta times Unity's default sensitivity 0.1.
-        public static float GetAxis(string axisName)
-        {
-            return axisName == "Mouse ScrollWheel" ? scroll * 0.1f : 0;
-        }
-
         // Host setters: a change shows in the next frame; a press, a button edge and a scroll last that frame only.
         public static void SetKey(KeyCode key, bool isHeld)
         {
             if (isHeld && held.Add(key)) down.Add(key);
-            else if (!isHeld && held.Remove(key)) up.Add(key);
+            else if (!isHeld) held.Remove(key);
         }
 
         public static void PressKey(KeyCode key) { down.Add(key); }
@@ -67,7 +59,6 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             down.Clear();
-            up.Clear();
             for (int i = 0; i < 3; i++) buttonDown[i] = buttonUp[i] = false;
             scroll = 0;
         }

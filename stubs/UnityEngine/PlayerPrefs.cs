@@ -32,7 +32,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue) => Prefs.TryGetValue(key, out string value) ? value : defaultValue;
         public static void SetString(string key, string value) { Prefs[key] = value; }
         public static bool HasKey(string key) => Prefs.ContainsKey(key);
-        public static void DeleteKey(string key) { Prefs.Remove(key); }
         public static void DeleteAll() { Prefs.Clear(); }
 
         public static void Save()

@@ -20,7 +20,6 @@ namespace UnityEngine
         // Unity order: row 0 is the bottom row of the image, index = y * width + x.
         public Color[] GetPixels() => (Color[])pixels.Clone();
 
-        public Color GetPixel(int x, int y) => pixels[y * width + x];
 
         public bool LoadImage(byte[] data)
         {

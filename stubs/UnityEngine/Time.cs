@@ -10,7 +10,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get { return (float)timeDouble; } }
         public static float unscaledTime { get { return (float)unscaledTimeDouble; } }
-        public static float realtimeSinceStartup { get { return (float)unscaledTimeDouble; } }
         public static int frameCount { get { return Engine.frameCount; } }
 
         public static float timeScale
