@@ -91,6 +91,21 @@ namespace Tests
         }
 
         [Fact]
+        public void OutsideEasyTheDarkBarracksExpandsAfterItsGraceAndTheModesExpandTime()
+        {
+            StartDefend();
+            BuildRootsBySage();
+            Level.spawnTime = Level.arriveList[0];
+            Play.Do("wait " + (30 + Level.config.expandsDefendNormal - 1));
+            Assert.Single(DarkBarracksTiles());
+
+            Play.Do("wait 2");
+
+            Assert.Equal(2, DarkBarracksTiles().Length);
+            Assert.Equal(2, DarkBarracksTiles()[0].GetComponent<DarkBarracks>().enemyMarker.count);
+        }
+
+        [Fact]
         public void F2ShowsDefeatWhoseRetryReplaysTheModeAndWhoseContinueOffersTheGameTypes()
         {
             StartDefend();
