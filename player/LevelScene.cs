@@ -231,6 +231,8 @@ namespace Player
             ParticleController controller = root.AddComponent<ParticleController>();
             controller.pool = true;
             controller.ps = system.AddComponent<ParticleSystem>();
+            // One-shot effects: they end, and go back to the pool.
+            controller.ps.loop = false;
             system.AddComponent<ParticleSystemRenderer>();
             return root;
         }
