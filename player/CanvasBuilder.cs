@@ -14,8 +14,12 @@ namespace Player
     /// </summary>
     public static class CanvasBuilder
     {
-        public static CanvasLogic Build(string name, bool mobile, UILogic ui)
+        // Key: the English caption; set by Build for the texts it adds.
+        static Dictionary<string, TextTranslation> labels;
+
+        public static CanvasLogic Build(string name, bool mobile, UILogic ui, Dictionary<string, TextTranslation> labels)
         {
+            CanvasBuilder.labels = labels;
             GameObject root = new GameObject(name, typeof(RectTransform));
             RectTransform rect = (RectTransform)root.transform;
             rect.sizeDelta = new Vector2(Screen.width, Screen.height);
@@ -426,7 +430,18 @@ namespace Player
         {
             Text label = Node(name, parent).AddComponent<Text>();
             label.text = text;
+            AddTranslation(label);
             return label;
+        }
+
+        // A fixed caption follows the language through a TextLabel, when Labels.json has it.
+        static void AddTranslation(Text text)
+        {
+            TextTranslation translation;
+            if (labels.TryGetValue(text.text, out translation))
+            {
+                text.gameObject.AddComponent<TextLabel>().textTranslation = translation;
+            }
         }
 
         static Image AddImage(string name, Transform parent)

@@ -17,6 +17,8 @@ namespace Player
         public ConfigColors[] colors;
         /// <summary>Key: the TextLogic field name.</summary>
         public Dictionary<string, TextTranslation> texts;
+        /// <summary>Key: the English caption the CanvasBuilder writes.</summary>
+        public Dictionary<string, TextTranslation> labels;
         /// <summary>Key: the MapGenerator field name.</summary>
         public Dictionary<string, Texture2D> maps;
 
@@ -31,16 +33,8 @@ namespace Player
                 data.colors[i] = LoadConfig<ConfigColors>(Path.Combine(dataDir, "ConfigColors" + (i + 1) + ".json"));
             }
 
-            data.texts = new Dictionary<string, TextTranslation>();
-            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(Path.Combine(dataDir, "Texts.json"))))
-            {
-                foreach (JsonProperty entry in doc.RootElement.EnumerateObject())
-                {
-                    TextTranslation text = ScriptableObject.CreateInstance<TextTranslation>();
-                    JsonUtility.FromJsonOverwrite(entry.Value.GetRawText(), text);
-                    data.texts[entry.Name] = text;
-                }
-            }
+            data.texts = LoadTexts(Path.Combine(dataDir, "Texts.json"));
+            data.labels = LoadTexts(Path.Combine(dataDir, "Labels.json"));
 
             data.maps = new Dictionary<string, Texture2D>();
             foreach (string file in Directory.GetFiles(Path.Combine(dataDir, "maps"), "*.png"))
@@ -50,6 +44,21 @@ namespace Player
                 data.maps[Path.GetFileNameWithoutExtension(file)] = map;
             }
             return data;
+        }
+
+        private static Dictionary<string, TextTranslation> LoadTexts(string path)
+        {
+            Dictionary<string, TextTranslation> texts = new Dictionary<string, TextTranslation>();
+            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(path)))
+            {
+                foreach (JsonProperty entry in doc.RootElement.EnumerateObject())
+                {
+                    TextTranslation text = ScriptableObject.CreateInstance<TextTranslation>();
+                    JsonUtility.FromJsonOverwrite(entry.Value.GetRawText(), text);
+                    texts[entry.Name] = text;
+                }
+            }
+            return texts;
         }
 
         private static T LoadConfig<T>(string path) where T : ScriptableObject

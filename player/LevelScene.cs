@@ -49,8 +49,8 @@ namespace Player
             ui.reminderPanel = Reminder(data.level.tilesX * data.level.tilesY);
 
             // Both canvases start hidden: UILogic.Init shows the one the settings pick.
-            ui.mobileCanvas = CanvasBuilder.Build("MobileCanvas", true, ui);
-            ui.pcCanvas = CanvasBuilder.Build("PCCanvas", false, ui);
+            ui.mobileCanvas = CanvasBuilder.Build("MobileCanvas", true, ui, data.labels);
+            ui.pcCanvas = CanvasBuilder.Build("PCCanvas", false, ui, data.labels);
             ui.mobileCanvas.gameObject.SetActive(false);
             ui.pcCanvas.gameObject.SetActive(false);
 
