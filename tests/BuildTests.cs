@@ -12,18 +12,6 @@ namespace Tests
         static TutorialPanelLogic Tutorial { get { return UILogic.instance.canvas.tutorialPanel; } }
         static MapResources Available { get { return ResourceLogic.instance.availableResources; } }
 
-        static string Tap(Tile t)
-        {
-            return Play.Do("tap " + t.posX + " " + t.posY);
-        }
-
-        static void Give(int each)
-        {
-            Available.seeds = each;
-            Available.water = each;
-            Available.nutrients = each;
-        }
-
         /// <summary>A classic easy game at the tutorial's roots step.</summary>
         static void Roots()
         {
@@ -54,17 +42,9 @@ namespace Tests
         static void Extend()
         {
             Tile sage = TileLogic.instance.sageTile;
-            Give(50);
+            Play.Give(50);
             Play.Do("tap " + (sage.posX + 2) + " " + sage.posY, "press Nutrients", "wait 3");
             Assert.Equal(TileType.NUTRIENT_EXTRACTOR, TileLogic.instance.GetTile(sage.posX + 2, sage.posY).type);
-        }
-
-        /// <summary>The selectable empty tile touching the network nearest the sage.</summary>
-        static Tile EmptyNextToNetwork()
-        {
-            Tile sage = TileLogic.instance.sageTile;
-            return Tiles().Where(t => t.type == TileType.EMPTY && t.gameObject.activeSelf && t.IsConnected(true) && t.CanSelect())
-                .OrderBy(t => Mathf.Abs(t.posX - sage.posX) + Mathf.Abs(t.posY - sage.posY)).ThenBy(t => t.posX).ThenBy(t => t.posY).First();
         }
 
         /// <summary>The selectable tile of that type nearest the sage's east side, where Extend grows the network.</summary>
@@ -85,9 +65,9 @@ namespace Tests
         public void TappingATileOpensItsBuildMenuAndTappingTheBackPlaneClosesIt()
         {
             FreePlay();
-            Tile tile = EmptyNextToNetwork();
+            Tile tile = Play.EmptyNextToNetwork();
 
-            string shown = Tap(tile) + Play.Do("look");
+            string shown = Play.Tap(tile) + Play.Do("look");
 
             Assert.Same(tile, Menu.currentTile);
             Assert.Contains("[Protector]", shown);
@@ -108,7 +88,7 @@ namespace Tests
             Roots();
             TileLogic tiles = TileLogic.instance;
             Assert.False(tiles.tutorialWater.interactive);
-            Tap(tiles.tutorialRoot);
+            Play.Tap(tiles.tutorialRoot);
             float seeds = Available.seeds, water = Available.water, nutrients = Available.nutrients;
             MapResources cost = LevelLogic.instance.config.roots_cost;
             ResourceLogic.instance.resourceTime.seeds = 0;
@@ -125,18 +105,18 @@ namespace Tests
             Assert.Contains("Build a water extractor on the marked water tile.", shown);
             Assert.True(tiles.tutorialWater.interactive);
 
-            Tap(tiles.tutorialWater);
+            Play.Tap(tiles.tutorialWater);
             Play.Do("press Water", "wait 0.5");
             Assert.Equal(TileType.WATER_EXTRACTOR, tiles.tutorialWater.type);
             Assert.Equal(1, LevelLogic.instance.constructed.water);
             Assert.Equal(TutorialStepClassic.NUTRIENTS, Tutorial.stepClassic);
             Assert.True(LevelLogic.instance.unlockedStructures.nutrientsExtractor);
 
-            Tap(tiles.tutorialNutrients);
+            Play.Tap(tiles.tutorialNutrients);
             Assert.Equal(new[] { tiles.tutorialRoot2 }, tiles.highlightedPath);
             Play.Do("press Nutrients");
             Assert.Equal(TileType.NUTRIENT_AVAILABLE, tiles.tutorialNutrients.type);
-            Assert.True(Until(() => tiles.tutorialNutrients.type == TileType.NUTRIENT_EXTRACTOR, 3));
+            Assert.True(Play.Until(() => tiles.tutorialNutrients.type == TileType.NUTRIENT_EXTRACTOR, 3));
             shown = Play.Do("wait 0.1", "look");
 
             Assert.Equal(TileType.ROOTS, tiles.tutorialRoot2.type);
@@ -150,8 +130,8 @@ namespace Tests
         public void HoveringABuildButtonShowsItsCostsRedWhenUnaffordable()
         {
             FreePlay();
-            Give(10);
-            Tap(EmptyNextToNetwork());
+            Play.Give(10);
+            Play.Tap(Play.EmptyNextToNetwork());
             MapResources cost = LevelLogic.instance.config.protector_cost;
 
             Play.Do("hover Protector");
@@ -182,10 +162,10 @@ namespace Tests
         {
             FreePlay();
             MapResources cost = LevelLogic.instance.config.protector_cost;
-            Give(20);
+            Play.Give(20);
             Available.water = cost.water - 1;
-            Tile tile = EmptyNextToNetwork();
-            Tap(tile);
+            Tile tile = Play.EmptyNextToNetwork();
+            Play.Tap(tile);
             Assert.Equal(1, tile.CanBuild(TileType.PROTECTOR, null, tile));
 
             Play.Do("press Protector", "wait 0.2");
@@ -207,13 +187,13 @@ namespace Tests
             FreePlay();
             Extend();
             Tile tile = Nearest(TileType.EMPTY, false);
-            Tap(tile);
+            Play.Tap(tile);
             Tile[] path = TileLogic.instance.highlightedPath.ToArray();
             Assert.NotEmpty(path);
             Assert.All(path, t => Assert.Equal(2, t.highlighted));
             MapResources cost = ResourceLogic.instance.GetCost(TileType.PROTECTOR, TileLogic.instance.highlightedPath, tile);
             Assert.Equal(LevelLogic.instance.config.protector_cost.seeds + path.Length * LevelLogic.instance.config.roots_cost.seeds, cost.seeds);
-            Give(50);
+            Play.Give(50);
 
             Play.Do("press Protector");
 
@@ -234,7 +214,7 @@ namespace Tests
             Defend();
             Extend();
             Tile slot = Nearest(TileType.PURIFY_AVAILABLE, false);
-            Tap(slot);
+            Play.Tap(slot);
             Tile anchor = Tiles().First(t => t.type == TileType.NUTRIENT_EXTRACTOR);
             MapResources cost = ResourceLogic.instance.GetCost(TileType.PROTECTOR, TileLogic.instance.highlightedPath, slot);
             Play.Do("press Protector");
@@ -242,7 +222,7 @@ namespace Tests
             Assert.True(TileLogic.instance.delayBuild.HasTiles());
 
             MapResources last = null;
-            Until(() =>
+            Play.Until(() =>
             {
                 if (!TileLogic.instance.delayBuild.HasTiles())
                     return true;
@@ -264,10 +244,10 @@ namespace Tests
             Extend();
             int sent = Analytics.events.Count;
             Tile seeder = Nearest(TileType.SEEDER_AVAILABLE, false);
-            Tap(seeder);
+            Play.Tap(seeder);
 
             Play.Do("press Seeder");
-            Until(() => seeder.type == TileType.SEEDER, 8);
+            Play.Until(() => seeder.type == TileType.SEEDER, 8);
 
             Assert.Equal(TileType.SEEDER, seeder.type);
             Assert.Equal(1, LevelLogic.instance.constructed.seeders);
@@ -278,7 +258,7 @@ namespace Tests
             Play.Do("wait 0.1");
             Assert.Equal(LevelLogic.instance.config.darkBarracks_blastPauseTime, LevelLogic.instance.pauseTime, 0);
 
-            Assert.True(Until(() => LevelLogic.instance.unlockedStructures.barracks, 6));
+            Assert.True(Play.Until(() => LevelLogic.instance.unlockedStructures.barracks, 6));
             string shown = Play.Do("wait 0.1", "look");
 
             Assert.Equal(TutorialStepClassic.BARRACKS_DIALOG, Tutorial.stepClassic);
@@ -289,10 +269,10 @@ namespace Tests
         public void ABarracksSpawnsASoldierEachCycle()
         {
             FreePlay();
-            Give(50);
+            Play.Give(50);
             LevelLogic.instance.unlockedStructures.barracks = true;
-            Tile tile = EmptyNextToNetwork();
-            Tap(tile);
+            Tile tile = Play.EmptyNextToNetwork();
+            Play.Tap(tile);
 
             Play.Do("press Barracks", "wait 0.1");
 
@@ -311,9 +291,9 @@ namespace Tests
         public void AProtectorShootsADarkSoldierWithABulletThatFliesHitsAndIsPooled()
         {
             FreePlay();
-            Give(50);
-            Tile tile = EmptyNextToNetwork();
-            Tap(tile);
+            Play.Give(50);
+            Tile tile = Play.EmptyNextToNetwork();
+            Play.Tap(tile);
             Play.Do("press Protector", "wait 0.1");
             Assert.Equal(TileType.PROTECTOR, tile.type);
             Assert.Equal(1, LevelLogic.instance.constructed.protectors);
@@ -323,7 +303,7 @@ namespace Tests
             enemy.standingTile = spot;
 
             Bullet bullet = null;
-            Assert.True(Until(() => (bullet = Object.FindObjectsOfType<Bullet>().FirstOrDefault(b => b.parent == tile)) != null, 5));
+            Assert.True(Play.Until(() => (bullet = Object.FindObjectsOfType<Bullet>().FirstOrDefault(b => b.parent == tile)) != null, 5));
             Assert.Equal(BulletType.PROTECTOR, bullet.type);
             Vector3 from = bullet.transform.position;
             float before = Vector2.Distance(from, enemy.bulletTarget.transform.position);
@@ -348,14 +328,14 @@ namespace Tests
             Tile slot = Nearest(TileType.PURIFY_AVAILABLE, false);
             Tile dark = Tiles().FirstOrDefault(t => t.darkTile && t.IsEnemyTile() && !t.IsConnected(false) && Utility.TileDistance(slot, t) <= LevelLogic.instance.config.purify_distance);
             Assert.NotNull(dark);
-            Tap(slot);
+            Play.Tap(slot);
             MapResources cost = ResourceLogic.instance.GetCost(TileType.PROTECTOR, TileLogic.instance.highlightedPath, slot);
             MapResources protector = LevelLogic.instance.config.protector_cost, purify = LevelLogic.instance.config.purify_cost, roots = LevelLogic.instance.config.roots_cost;
             Assert.Equal(protector.seeds + purify.seeds + TileLogic.instance.highlightedPath.Count * roots.seeds, cost.seeds);
             Assert.Equal(protector.water + purify.water, cost.water);
 
             Play.Do("press Protector");
-            Until(() => !TileLogic.instance.delayBuild.HasTiles(), 8);
+            Play.Until(() => !TileLogic.instance.delayBuild.HasTiles(), 8);
 
             Assert.Equal(TileType.PURIFY, slot.type);
             Assert.Equal(1, LevelLogic.instance.constructed.purifiers);
@@ -389,24 +369,12 @@ namespace Tests
             ReminderLogic reminder = UILogic.instance.reminderPanel;
             int slots = Tiles().Count(t => t.type == TileType.SEEDER_AVAILABLE);
 
-            Assert.True(Until(() => reminder.seederArrows.Any(a => a.activeSelf), 32));
+            Assert.True(Play.Until(() => reminder.seederArrows.Any(a => a.activeSelf), 32));
 
             Assert.True(reminder.gameObject.activeInHierarchy);
             Assert.Equal(slots, reminder.seederArrows.Count(a => a.activeSelf));
             Tile slot = Tiles().First(t => t.type == TileType.SEEDER_AVAILABLE);
             Assert.Contains(reminder.seederArrows, a => a.activeSelf && (Vector2)a.transform.position == (Vector2)slot.transform.position);
-        }
-
-        /// <summary>Runs frames until the condition holds or the game time runs out; whether it held.</summary>
-        static bool Until(System.Func<bool> condition, float seconds)
-        {
-            for (float t = 0; t < seconds; t += 1 / 30f)
-            {
-                if (condition())
-                    return true;
-                Play.Do("wait 0.01");
-            }
-            return condition();
         }
 
         static string Command(string format, float x, float y)

@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using Game;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -44,6 +46,38 @@ namespace Tests
         public static string StartGame(string type = "Classic", string difficulty = "Easy")
         {
             return Do("press Lang_en", "press NewGame", "press " + type, "press " + difficulty, "press Play", "wait 6");
+        }
+
+        public static string Tap(Tile t)
+        {
+            return Do("tap " + t.posX + " " + t.posY);
+        }
+
+        /// <summary>Sets each available resource to that amount.</summary>
+        public static void Give(int each)
+        {
+            MapResources available = ResourceLogic.instance.availableResources;
+            available.seeds = available.water = available.nutrients = each;
+        }
+
+        /// <summary>The selectable empty tile touching the network nearest the sage.</summary>
+        public static Tile EmptyNextToNetwork()
+        {
+            Tile sage = TileLogic.instance.sageTile;
+            return TileLogic.instance.tiles.SelectMany(column => column).Where(t => t.type == TileType.EMPTY && t.gameObject.activeSelf && t.IsConnected(true) && t.CanSelect())
+                .OrderBy(t => System.Math.Abs(t.posX - sage.posX) + System.Math.Abs(t.posY - sage.posY)).ThenBy(t => t.posX).ThenBy(t => t.posY).First();
+        }
+
+        /// <summary>Runs frames until the condition holds or the game time runs out; whether it held.</summary>
+        public static bool Until(System.Func<bool> condition, float seconds)
+        {
+            for (float t = 0; t < seconds; t += 1 / 30f)
+            {
+                if (condition())
+                    return true;
+                Do("wait 0.01");
+            }
+            return condition();
         }
     }
 }

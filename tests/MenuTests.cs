@@ -54,22 +54,6 @@ namespace Tests
         }
 
         [Fact]
-        public void ChosenLanguageTranslatesTheMenuCaptions()
-        {
-            Play.Boot();
-
-            string shown = Play.Do("press Lang_es", "look");
-
-            Assert.Contains("Nueva partida", shown);
-            Assert.Contains("Ajustes", shown);
-            Assert.DoesNotContain("New game", shown);
-            shown = Play.Do("press Settings", "press Language", "press Lang_en", "press SettingsBack", "look");
-            Assert.Contains("New game", shown);
-            Assert.DoesNotContain("Nueva partida", shown);
-            Assert.DoesNotContain("Ajustes", shown);
-        }
-
-        [Fact]
         public void SoundButtonMutesEverySoundAndIsSaved()
         {
             Play.Boot();

@@ -10,7 +10,7 @@ namespace UnityEngine
     {
         class LocalUser : ILocalUser
         {
-            public bool authenticated { get; private set; }
+            public bool authenticated { get; set; }
 
             public void Authenticate(Action<bool> callback)
             {
@@ -28,6 +28,15 @@ namespace UnityEngine
         public static readonly Dictionary<string, double> achievements = new Dictionary<string, double>();
         /// <summary>Best score reported to each leaderboard.</summary>
         public static readonly Dictionary<string, long> scores = new Dictionary<string, long>();
+
+        /// <summary>A fresh program: signed out, nothing reported.</summary>
+        internal static void Reset()
+        {
+            ((LocalUser)localUser).authenticated = false;
+            Active = null;
+            achievements.Clear();
+            scores.Clear();
+        }
 
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {

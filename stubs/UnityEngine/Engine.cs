@@ -42,6 +42,7 @@ namespace UnityEngine
             quitRequested = false;
             Time.Reset();
             Input.Reset();
+            Social.Reset();
             SceneManager.activeScene = "";
         }
 
