@@ -335,7 +335,8 @@ public class AI : Base.BaseMonoBehaviour
             {
                 // If no connected empty tile was found, selectPosition is still (0,0) and roots
                 // are attempted at that corner.
-                Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j).Build(Game.TileType.ROOTS, null, Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j));
+                tile = Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j);
+                tile.Build(Game.TileType.ROOTS, null, tile);
             }
         }
 
@@ -407,7 +408,8 @@ public class AI : Base.BaseMonoBehaviour
             //// If no done, build selected spot ////
             if (!success && !rootConnected)
             {
-                Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j).Build(Game.TileType.ROOTS, null, Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j));
+                tile = Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j);
+                tile.Build(Game.TileType.ROOTS, null, tile);
             }
         }
 
@@ -479,7 +481,8 @@ public class AI : Base.BaseMonoBehaviour
             //// If no done, build selected spot ////
             if (!success && !rootConnected)
             {
-                Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j).Build(Game.TileType.ROOTS, null, Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j));
+                tile = Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j);
+                tile.Build(Game.TileType.ROOTS, null, tile);
             }
         }
 
@@ -567,7 +570,8 @@ public class AI : Base.BaseMonoBehaviour
         if(!success && !rootConnected)
         {
             //// If no done, build selected spot ////
-            Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j).Build(Game.TileType.ROOTS, null, Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j));
+            tile = Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j);
+            tile.Build(Game.TileType.ROOTS, null, tile);
         }
     }
 
