@@ -230,6 +230,40 @@ namespace Player
                 if (go.GetComponent<Button>() != null)
                     output.WriteLine("[" + go.name + "]");
             }
+            LookTiles(output);
+        }
+
+        /// <summary>The tile types as "look" prints them, by TileType value (the README gives the legend).</summary>
+        const string TileCharacters = ".SsWwNnPB@RAaUuDd&~----";
+
+        /// <summary>
+        /// Prints the shown tiles in "tap"'s coordinates, a line per y: a character per type, "x" for
+        /// empty dark ground, "*" for the tile the build menu has open or the tutorial's arrow points at.
+        /// </summary>
+        static void LookTiles(TextWriter output)
+        {
+            Tile[][] tiles = TileLogic.instance == null ? null : TileLogic.instance.tiles;
+            if (tiles == null || tiles[tiles.Length - 1] == null || UILogic.instance == null)
+                return;
+            GameObject arrow = UILogic.instance.canvas.tutorialPanel.tileArrow;
+            Tile pointed = null;
+            foreach (Tile[] column in tiles)
+                foreach (Tile tile in column)
+                    if (arrow.activeInHierarchy && tile.gameObject.activeSelf && (pointed == null || Vector3.Distance(Camera.main.WorldToScreenPoint(tile.transform.position), arrow.transform.position)
+                        < Vector3.Distance(Camera.main.WorldToScreenPoint(pointed.transform.position), arrow.transform.position)))
+                        pointed = tile;
+            output.WriteLine("tiles x 0-" + (tiles.Length - 1) + " across, y down:");
+            for (int y = 0; y < tiles[0].Length; y++)
+            {
+                char[] row = new char[tiles.Length];
+                for (int x = 0; x < tiles.Length; x++)
+                {
+                    Tile tile = tiles[x][y];
+                    row[x] = !tile.gameObject.activeSelf ? ' ' : tile == pointed || tile.highlighted == 3 ? '*'
+                        : tile.darkTile && tile.type == TileType.EMPTY ? 'x' : TileCharacters[(int)tile.type];
+                }
+                output.WriteLine(y.ToString().PadLeft(2) + " " + new string(row));
+            }
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -26,6 +27,12 @@ namespace Tests
             Assert.Contains("[IntroContinue]", shown);
             Assert.Contains("Grow roots from the sage", shown);
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Level.dat")));
+
+            // The map in tap's coordinates: the sage, and the tile the tutorial's arrow marks.
+            string[] lines = Play.Do("press IntroContinue", "look").Split('\n');
+            Tile sage = TileLogic.instance.sageTile, marked = TileLogic.instance.tutorialRoot;
+            Assert.Equal('@', Array.Find(lines, l => l.StartsWith(sage.posY.ToString().PadLeft(2) + " "))[3 + sage.posX]);
+            Assert.Equal('*', Array.Find(lines, l => l.StartsWith(marked.posY.ToString().PadLeft(2) + " "))[3 + marked.posX]);
         }
     }
 }
