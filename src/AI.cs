@@ -183,7 +183,7 @@ public class AI : Base.BaseMonoBehaviour
                     // = - = - = - = - = - =  DECISIONS = - = - = - = - = - = 
 
                     // Try to generate new protector
-                    if (Game.LevelLogic.instance.darkkBarracksSpawned > protectorsSpawned
+                    if (darkBarracksTiles.Count > protectorsSpawned
                         && Game.LevelLogic.instance.darkkBarracksSpawned <= Game.LevelLogic.instance.arriveList.Count)
                     {
                         // Solo si no esta construyendo algo ya
@@ -291,7 +291,7 @@ public class AI : Base.BaseMonoBehaviour
                     // Store tile
                     if (tile != null && tile.type == TileType.WATER_AVAILABLE && (tile.IsConnected(true)))
                     {
-                        success = tile.Build(Game.TileType.WATER_EXTRACTOR, null, tile);
+                        success = Build(tile, Game.TileType.WATER_EXTRACTOR);
                         // Set even when Build fails, so a refused build on a connected tile also
                         // skips laying roots this cycle.
                         rootConnected = true;
@@ -336,7 +336,7 @@ public class AI : Base.BaseMonoBehaviour
                 // If no connected empty tile was found, selectPosition is still (0,0) and roots
                 // are attempted at that corner.
                 tile = Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j);
-                tile.Build(Game.TileType.ROOTS, null, tile);
+                Build(tile, Game.TileType.ROOTS);
             }
         }
 
@@ -368,7 +368,7 @@ public class AI : Base.BaseMonoBehaviour
                     // Store tile
                     if (tile != null && tile.type == TileType.NUTRIENT_AVAILABLE && (tile.IsConnected(true)))
                     {
-                        success = tile.Build(Game.TileType.NUTRIENT_EXTRACTOR, null, tile);
+                        success = Build(tile, Game.TileType.NUTRIENT_EXTRACTOR);
                         rootConnected = true;
                     }
                 }
@@ -409,7 +409,7 @@ public class AI : Base.BaseMonoBehaviour
             if (!success && !rootConnected)
             {
                 tile = Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j);
-                tile.Build(Game.TileType.ROOTS, null, tile);
+                Build(tile, Game.TileType.ROOTS);
             }
         }
 
@@ -441,7 +441,7 @@ public class AI : Base.BaseMonoBehaviour
                     // Store tile
                     if (tile != null && tile.type == TileType.SEEDER_AVAILABLE && (tile.IsConnected(true)))
                     {
-                        success = tile.Build(Game.TileType.SEEDER, null, tile);
+                        success = Build(tile, Game.TileType.SEEDER);
                         rootConnected = true;
                     }
                 }
@@ -482,11 +482,19 @@ public class AI : Base.BaseMonoBehaviour
             if (!success && !rootConnected)
             {
                 tile = Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j);
-                tile.Build(Game.TileType.ROOTS, null, tile);
+                Build(tile, Game.TileType.ROOTS);
             }
         }
 
         return success;
+    }
+
+    /// <summary>
+    /// Builds only what the build menu would allow on that tile, as the player can.
+    /// </summary>
+    private static bool Build(Tile tile, TileType type)
+    {
+        return tile.CanBuild(type, null, tile) == 2 && tile.Build(type, null, tile);
     }
 
     /// <summary>
@@ -520,11 +528,11 @@ public class AI : Base.BaseMonoBehaviour
 
             if (target.expandingAttack)
             {
-                success = tile.Build(Game.TileType.BARRACKS, null, tile);
+                success = Build(tile, Game.TileType.BARRACKS);
             }
             else
             {
-                success = tile.Build(Game.TileType.PROTECTOR, null, tile);
+                success = Build(tile, Game.TileType.PROTECTOR);
             }
             
             // If build success then tell the protector
@@ -571,7 +579,7 @@ public class AI : Base.BaseMonoBehaviour
         {
             //// If no done, build selected spot ////
             tile = Game.TileLogic.instance.GetTile(selectPosition.i, selectPosition.j);
-            tile.Build(Game.TileType.ROOTS, null, tile);
+            Build(tile, Game.TileType.ROOTS);
         }
     }
 

@@ -230,14 +230,35 @@ namespace Tests
             Play.Do("key F5");
             Play.StartGame("Classic", "Normal");
             Play.Do("press IntroContinue", "wait 2");
-            int built = Level.constructed.roots + Level.constructed.water + Level.constructed.nutrients;
+            int built = Built();
 
             Play.Do("key End", "wait 10");
-            int planned = Level.constructed.roots + Level.constructed.water + Level.constructed.nutrients;
+            int planned = Built();
             Assert.True(planned > built, built + " -> " + planned);
 
             Play.Do("key End", "wait 10");
-            Assert.Equal(planned, Level.constructed.roots + Level.constructed.water + Level.constructed.nutrients);
+            Assert.Equal(planned, Built());
+
+            // A game saved once a dark barracks has come is continued at the next start, where End
+            // makes it build again.
+            Assert.True(Play.Until(() => Level.darkkBarracksSpawned > 0, 300));
+            Play.Do("key P", "press SaveQuit");
+            Play.Boot(developer: true, data: Application.persistentDataPath);
+            Play.Do("press Continue", "wait 1");
+            built = Built();
+            Play.Do("key End", "wait 10");
+            Assert.True(Built() > built, built + " -> " + Built());
+
+            // It plays a new game from the start building only where the player may, so it never
+            // replaces a dark barracks, and the game ends in victory.
+            Play.Do("key P", "press Restart", "press RestartConfirm", "wait 8", "press IntroContinue");
+            Assert.True(Play.Until(() => Canvas.victoryPanel.gameObject.activeSelf || Canvas.defeatPanel.gameObject.activeSelf, 1500));
+            Assert.True(Canvas.victoryPanel.gameObject.activeSelf);
+        }
+
+        static int Built()
+        {
+            return Level.constructed.roots + Level.constructed.water + Level.constructed.nutrients;
         }
     }
 }
