@@ -94,6 +94,9 @@ namespace Player
             NotificationPanelLogic panel = go.AddComponent<NotificationPanelLogic>();
             panel.enemyMarkerPrefab = EnemyMarkerPrefab();
             panel.alertMarkerPrefab = AlertMarkerPrefab();
+            // Serialized lists, which the engine loads empty.
+            panel.enemyMarkers = new List<EnemyMarker>();
+            panel.alertMarkers = new List<AlertMarker>();
             return panel;
         }
 

@@ -81,6 +81,12 @@ namespace Tests
             Play.Do("key P", "press SaveQuit", "wait 1", "press Settings", "press Controls", "press SelectControls");
             Assert.Same(UILogic.instance.pcCanvas, UILogic.instance.canvas);
 
+            // Confirming the interface in use changes nothing.
+            Play.Do("press ControlsPC", "press SelectControls", "wait 1");
+            Assert.Same(UILogic.instance.pcCanvas, UILogic.instance.canvas);
+            Assert.Equal(step, UILogic.instance.canvas.tutorialPanel.stepDefend);
+            Assert.Equal(markers, UILogic.instance.canvas.notificationPanel.enemyMarkers);
+
             string shown = Play.Do("press ControlsMobile", "press SelectControls", "wait 1", "look");
 
             Assert.True(Settings.mobileInterface);

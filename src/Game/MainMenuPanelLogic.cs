@@ -304,12 +304,12 @@ namespace Game
         }
 
         /// <summary>
-        /// SelectControls saves only after a choice has enabled the button, and then switches the
-        /// canvas through UILogic.
+        /// SelectControls saves only after a choice other than the saved one has enabled the
+        /// button, and then switches the canvas through UILogic.
         /// </summary>
         public void SelectControls()
         {
-            if (selectControlsButtonEnabled)
+            if (selectControlsButtonEnabled && mobileInterfaceTemp != SaveData.GetSettingsData().mobileInterface)
             {
                 SettingsData settingsData = SaveData.GetSettingsData();
                 settingsData.mobileInterface = mobileInterfaceTemp;                
