@@ -162,6 +162,16 @@ namespace Tests
             Assert.Contains("[Attack]", Play.Do("look"));
             Play.Do("press Attack");
             Assert.Contains("[Play]", Play.Do("press Normal", "look"));
+
+            // In attack games the altars bonus is for destroying the four dark altars.
+            Play.Do("press Play", "wait 6", "press IntroContinue", "press DarkSageContinue");
+            foreach (Tile t in TileLogic.instance.tiles.SelectMany(row => row).Where(t => t.type == TileType.DARK_ALTAR))
+                t.TakeDamage(1000);
+            string shown = Play.Do("wait 0.5", "key F1", "wait 1", "look");
+            score = config.baseScore + config.bonusPerSecond * (config.bonus_timeAttackNormal - Mathf.FloorToInt(Level.gameTime)) + config.bonusPerAltar * 4;
+            Assert.True(SaveData.GetSettingsData().normalAttackBonus1);
+            Assert.Equal(score, SaveData.GetSettingsData().normalAttackBestScore);
+            Assert.Contains("Altars destroyed", shown);
         }
 
         [Fact]

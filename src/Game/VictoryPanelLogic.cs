@@ -76,15 +76,16 @@ namespace Game
 
 		/// <summary>
 		/// Score = baseScore + bonusPerSecond for each whole second left of the mode's bonus time
-		/// + bonusPerAltar for each altar kept - penaltyPerStructureLost for each structure lost,
-		/// never below 0. The altars medal needs every altar the game started with; the time medal
-		/// a win within the bonus time. Medals, once earned, stay.
+		/// + bonusPerAltar for each altar kept (in attack games, where the altars are dark, each one
+		/// destroyed) - penaltyPerStructureLost for each structure lost, never below 0. The altars
+		/// medal needs all four; the time medal a win within the bonus time. Medals, once earned, stay.
 		/// </summary>
 		private void Win(SettingsData data, int bonusTime, ref bool completed, ref int bestScore, ref bool bonus1, ref bool bonus2, TextTranslation message,
 			SocialManager.AchievementsName completeAchievement, SocialManager.AchievementsName altarsAchievement, SocialManager.AchievementsName timeAchievement, SocialManager.LeaderBoardsName leaderBoard)
 		{
 			ConfigLevel config = LevelLogic.instance.config;
-			int altars = LevelLogic.instance.constructed.altars;
+			bool attack = LevelLogic.instance.IsAttackGame();
+			int altars = attack ? new ConstructedStructures().altars - LevelLogic.instance.constructed.altars : LevelLogic.instance.constructed.altars;
 			float gameTime = LevelLogic.instance.gameTime;
 
 			int score = Mathf.Max(0, config.baseScore
@@ -124,7 +125,7 @@ namespace Game
 			AnalyticsManager.WinGame(score, firstWin);
 
 			messageText.text = message.GetText();
-			altarsBonusText.text = (altarsBonus ? TextLogic.instance.VictoryScreen_AltarsBonus_Protected : TextLogic.instance.VictoryScreen_AltarsBonus_Destroyed).GetText();
+			altarsBonusText.text = (altarsBonus != attack ? TextLogic.instance.VictoryScreen_AltarsBonus_Protected : TextLogic.instance.VictoryScreen_AltarsBonus_Destroyed).GetText();
 			scoreText.text = TextLogic.instance.Score.GetText() + score;
 		}
 
