@@ -247,11 +247,17 @@ namespace Player
                 return;
             GameObject arrow = UILogic.instance.canvas.tutorialPanel.tileArrow;
             Tile pointed = null;
+            float nearest = float.MaxValue;
             foreach (Tile[] column in tiles)
                 foreach (Tile tile in column)
-                    if (arrow.activeInHierarchy && tile.gameObject.activeSelf && (pointed == null || Vector3.Distance(Camera.main.WorldToScreenPoint(tile.transform.position), arrow.transform.position)
-                        < Vector3.Distance(Camera.main.WorldToScreenPoint(pointed.transform.position), arrow.transform.position)))
+                {
+                    float distance = Vector3.Distance(Camera.main.WorldToScreenPoint(tile.transform.position), arrow.transform.position);
+                    if (arrow.activeInHierarchy && tile.gameObject.activeSelf && distance < nearest)
+                    {
+                        nearest = distance;
                         pointed = tile;
+                    }
+                }
             output.WriteLine("tiles x 0-" + (tiles.Length - 1) + " across, y down:");
             for (int y = 0; y < tiles[0].Length; y++)
             {
