@@ -85,14 +85,15 @@ namespace Game
 		{
 			ConfigLevel config = LevelLogic.instance.config;
 			bool attack = LevelLogic.instance.IsAttackGame();
-			int altars = attack ? new ConstructedStructures().altars - LevelLogic.instance.constructed.altars : LevelLogic.instance.constructed.altars;
+			int allAltars = new ConstructedStructures().altars;
+			int altars = attack ? allAltars - LevelLogic.instance.constructed.altars : LevelLogic.instance.constructed.altars;
 			float gameTime = LevelLogic.instance.gameTime;
 
 			int score = Mathf.Max(0, config.baseScore
 				+ config.bonusPerSecond * Mathf.Max(0, bonusTime - Mathf.FloorToInt(gameTime))
 				+ config.bonusPerAltar * altars
 				- config.penaltyPerStructureLost * LevelLogic.instance.endStats.structuresLosts);
-			altarsBonus = altars >= new ConstructedStructures().altars;
+			altarsBonus = altars >= allAltars;
 			timeBonus = gameTime <= bonusTime;
 
 			bool firstWin = !completed;
