@@ -96,9 +96,9 @@ public class Protector {
 		Game.Tile tile = TileLogic.instance.GetTile(newPosition.i, newPosition.j);
 		if(tile==null || tile.type != Game.TileType.EMPTY || !tile.inRoad)
 		{
-			for(int i = -size; i<size && !found; ++i)
+			for(int i = -size; i<=size && !found; ++i)
 			{
-				for(int j = -size; j<size ; ++j)
+				for(int j = -size; j<=size ; ++j)
 				{
 					newPosition.i = position.i + i;
 					newPosition.j = position.j + j;

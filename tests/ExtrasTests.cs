@@ -79,6 +79,9 @@ namespace Tests
             Assert.Equal(100.0, Social.achievements["Invasion_WarriorTime"]);
             Assert.Equal(best, Social.scores["Invasion_Warrior"]);
             Assert.Contains("Invasion_Warrior " + best, Printed("press VictoryContinue", "wait 6", "press TypeBack", "press Leaderboard"));
+
+            Play.Do("press NewGame", "press Classic", "press Normal", "press Play", "wait 6", "press IntroContinue", "key F1", "wait 1");
+            Assert.Equal(Settings.normalBestScore, Social.scores["Warrior_LB"]);
         }
 
         [Fact]

@@ -96,13 +96,18 @@ namespace Tests
             StartDefend();
             BuildRootsBySage();
             Level.spawnTime = Level.arriveList[0];
-            Play.Do("wait " + (30 + Level.config.expandsDefendNormal - 1));
-            Assert.Single(DarkBarracksTiles());
+            Play.Do("wait 1");
+            EnemyMarker marker = DarkBarracksTiles().Single().GetComponent<DarkBarracks>().enemyMarker;
+            // Units are killed every 10 seconds (developer B), so the sage outlasts the wait.
+            float wait = 30 + Level.config.expandsDefendNormal - 2;
+            for (; wait > 10; wait -= 10)
+                Play.Do("wait 10", "key B");
+            Play.Do("wait " + wait);
+            Assert.Equal(1, marker.count);
 
             Play.Do("wait 2");
 
-            Assert.Equal(2, DarkBarracksTiles().Length);
-            Assert.Equal(2, DarkBarracksTiles()[0].GetComponent<DarkBarracks>().enemyMarker.count);
+            Assert.Equal(2, marker.count);
         }
 
         [Fact]

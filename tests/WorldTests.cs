@@ -121,6 +121,7 @@ namespace Tests
                 else
                 {
                     Assert.Same(At(6, 6), sage);
+                    Assert.All(Tiles().Where(t => t.type == TileType.SEEDER_AVAILABLE), t => Assert.True(System.Math.Abs(t.posX - 6) + System.Math.Abs(t.posY - 6) > 5));
                     Assert.Equal(type == "Defend", Tiles().Any(t => t.name == "Tile_PURIFY" && t.type == TileType.PURIFY_AVAILABLE));
                 }
                 Assert.Equal("", Play.Do("key P", "press SaveQuit"));

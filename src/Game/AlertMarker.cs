@@ -83,6 +83,8 @@ namespace Game
 						image.enabled = false;
 						effect.Stop();
 					} else {
+						if (!image.enabled)
+							effect.StartEffect(BaseSimpleEffectsUI.EffectUIType.pulse, 1, 0.3f);
 						image.enabled = true;
 						rtrans.anchoredPosition = approxPos;
 					}

@@ -36,10 +36,11 @@ namespace Game
         public void UpdateColors()
         {
             // The current state is read before the palettes are refreshed, because afterwards the
-            // comparison would fail against the new colours.
+            // comparison would fail against the new colours. Desert wins a tie, as on the first
+            // call all three still hold the same default colour.
             bool setDark = activeColor == darkColor;
             bool setDesert = activeColor == desertColor;
-            bool setGrass = activeColor == grassColor;
+            bool setGrass = !setDesert && activeColor == grassColor;
 
             this.darkColor = ColorLogic.instance.darkRange[range];
             this.desertColor = ColorLogic.instance.desertRange[range];

@@ -62,8 +62,9 @@ namespace Game
 					// or 3 seconds have passed.
 					time += Time.deltaTime * (((tohide && (completedOnce || time > 3f))) ? 10 : 1);
 					// With 3 images and timePerImage 1, image i appears once time passes i+1
-					// seconds. The cycle is complete from 3 to 4 seconds, then it restarts at 0.
-					if (time > timePerImage * (images.Count + 1))
+					// seconds. The cycle is complete from 3 to 4 seconds, then it restarts at 0
+					// unless hiding was requested.
+					if (time > timePerImage * (images.Count + 1) && !tohide)
 					{
 						time = 0f;
 						completed = false;

@@ -131,6 +131,8 @@ namespace Game {
 					Debug.Log ("Failed Generating Resources");
 				}
 			} while (failed);
+			// The level raises the sage in its intro, so it is handed on untyped.
+			sageTile.type = TileType.EMPTY;
 	
 
             generatedTiles = new List<TileInfo>();
@@ -452,6 +454,8 @@ namespace Game {
 						ChangeTile (GetTile (x, y), TileType.EMPTY, false, "Tile_" + MapSpecialType.DB_SECOND.ToString () + "_" + dbCount2++);
 					break;
 					case MapSpecialType.SAGE:
+						// Typed so that resources keep their distance from it while they are placed.
+						ChangeTile (GetTile (x, y), TileType.SAGE, false, string.Empty);
 						tmpSageList.Add (GetTile (x, y));
 						break;
 					}
@@ -781,7 +785,7 @@ namespace Game {
 
 		private TileInfo GetRandomTileInQuadrantAndRing (int q, int r) {
 			// The list for (r, q) must hold at least one tile.
-			int n = Random.Range (0, ringQuadrantTiles[r][q].Count - 1);
+			int n = Random.Range (0, ringQuadrantTiles[r][q].Count);
 			return ringQuadrantTiles [r][q] [n];
 		}
 			

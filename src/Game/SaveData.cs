@@ -105,13 +105,14 @@ namespace Game
 				}
 
 				BinaryFormatter bf = new BinaryFormatter ();
-				FileStream file = File.Create (Path.Combine (Application.persistentDataPath, "Units.dat"));
-				bf.Serialize (file, returnData);
-				file.Close ();
+				using (FileStream file = File.Create (Path.Combine (Application.persistentDataPath, "Units.dat"))) {
+					bf.Serialize (file, returnData);
+				}
 			} catch(Exception e) {
 				Debug.Log("Error saving UnitsData");
 				Debug.Log(e.Message);
 				Debug.Log(e.StackTrace);
+				throw;
 			}
 		}
 
@@ -178,14 +179,15 @@ namespace Game
 					}
 
 					BinaryFormatter bf = new BinaryFormatter ();
-					FileStream file = File.Create (Path.Combine (Application.persistentDataPath, "Tiles.dat"));
-					bf.Serialize (file, returnData);
-					file.Close ();
+					using (FileStream file = File.Create (Path.Combine (Application.persistentDataPath, "Tiles.dat"))) {
+						bf.Serialize (file, returnData);
+					}
 				}
 			} catch(Exception e) {
 				Debug.Log("Error saving TilesData");
 				Debug.Log(e.Message);
 				Debug.Log(e.StackTrace);
+				throw;
 			}
 		}
 
@@ -259,13 +261,14 @@ namespace Game
 				}
 
 				BinaryFormatter bf = new BinaryFormatter ();
-				FileStream file = File.Create (Path.Combine(Application.persistentDataPath, "Level.dat"));
-				bf.Serialize (file, returnData);
-				file.Close ();
+				using (FileStream file = File.Create (Path.Combine(Application.persistentDataPath, "Level.dat"))) {
+					bf.Serialize (file, returnData);
+				}
 			} catch(Exception e) {
 				Debug.Log("Error saving LevelData");
 				Debug.Log(e.Message);
 				Debug.Log(e.StackTrace);
+				throw;
 			}
 		}
 

@@ -34,7 +34,7 @@ namespace Game {  // The beginning of our Game namespace; as the name impluies, 
 				// are excluded so a cursor off the window does not scroll.
 				if (  // If the mouse is at a position where it's nearly off the screen to the left...
 					Input.mousePosition.x >= 0
-					&& Input.mousePosition.x <= 10
+					&& Input.mousePosition.x < 10
 				   ) {
 					   direction.x = -1;  // ...then the direction is negative on the horizontal (x or left-to-right) axis
 				   }

@@ -194,7 +194,7 @@ namespace Game
 
 
                         leaderBoardsList.Add(LeaderBoardsName.Easy, "Apprentice_LB");
-                        leaderBoardsList.Add(LeaderBoardsName.Normal, "Warriof_LB");
+                        leaderBoardsList.Add(LeaderBoardsName.Normal, "Warrior_LB");
                         leaderBoardsList.Add(LeaderBoardsName.Hard, "Sage_LB");
                         leaderBoardsList.Add(LeaderBoardsName.Invasion_Normal, "Invasion_Warrior");
                         leaderBoardsList.Add(LeaderBoardsName.Invasion_Hard, "Invasion_Sage");

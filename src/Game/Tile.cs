@@ -966,7 +966,7 @@ namespace Game
                     up = t.tag == enemy && t.type != TileType.DARK_ALTAR;
                 }
 
-                center = tag == enemy && t.type != TileType.DARK_ALTAR;
+                center = tag == enemy && type != TileType.DARK_ALTAR;
             }
 
             return up || down || left || right || center;

@@ -1297,6 +1297,8 @@ namespace Game
                     }
                 }
             }
+            // Walls have changed, so cached road routes are dropped.
+            ResetPaths();
         }
     }
 }

@@ -91,6 +91,7 @@ namespace Game{
 				//end transition
 				if(time > imageIn + imageWait){
 					inTransitionImage = false;
+					image.gameObject.SetColor2DAlpha(imageOriginalData.alpha, false);
 				
 				//in transition
 				}else{
@@ -118,6 +119,7 @@ namespace Game{
 					// just past effectIn fades instead of scaling.
 					if(time > effectWait + effectIn + effectOutWait){
 						//out
+						effect.gameObject.SetScale(effectOriginalData.scale, false);
 						float ratio = Mathf.SmoothStep(0f, 1f, (time - effectWait - effectIn - effectOutWait)/effectOut);
 						effect.gameObject.SetColor2DAlpha(
 							Mathf.Lerp(effectOriginalData.alpha, effectEndData.alpha, ratio),
