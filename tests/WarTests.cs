@@ -107,6 +107,7 @@ namespace Tests
 
             Play.Do("wait 2");
 
+            Assert.Equal(2, DarkBarracksTiles().Count(t => t.GetComponent<DarkBarracks>().enemyMarker == marker));
             Assert.Equal(2, marker.count);
         }
 
