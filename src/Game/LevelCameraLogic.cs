@@ -16,8 +16,8 @@ namespace Game {  // The beginning of our Game namespace; as the name impluies, 
 			// Camera movement ignores time scale, so it keeps working while the game is paused.
 			useScaledTime = false;  // Set variables defining starting x and y position, as well as the left, right, bottom, and top bounds of the camera.
 			// Starts centred on the grid, e.g. 10 tiles of width 1 gives startPosX 5.
-			startPosX = (float) LevelLogic.instance.config.tilesX * UILogic.instance.config.tileSizeX / 2;  
-			startPosY = (float) LevelLogic.instance.config.tilesY * UILogic.instance.config.tileSizeY / 2;
+			startPosX = LevelLogic.instance.config.tilesX * UILogic.instance.config.tileSizeX / 2;  
+			startPosY = LevelLogic.instance.config.tilesY * UILogic.instance.config.tileSizeY / 2;
 			// Bounds allow 2.5 tiles of margin past each edge, e.g. 10 tiles of width 1 gives -2.5
 			// to 12.5.
 			leftBound = -2.5f * UILogic.instance.config.tileSizeX;  

@@ -86,7 +86,7 @@ namespace Game
             }
             else
             {
-                GameObject g = (GameObject)Instantiate(blast);
+                GameObject g = Instantiate(blast);
                 ps = g.GetComponent<ParticleController>();
                 ps.name = "Blast";
                 ps.transform.SetParent(transform);
@@ -105,7 +105,7 @@ namespace Game
         /// </summary>
         public ParticleController GetDarkBlast(Transform trans)
         {
-            GameObject g = (GameObject)Instantiate(darkBlast);
+            GameObject g = Instantiate(darkBlast);
             ParticleController ps = g.GetComponent<ParticleController>();
             ps.name = "DarkBlast";
             ps.transform.SetParent(transform);
@@ -128,7 +128,7 @@ namespace Game
             }
             else
             {
-                GameObject g = (GameObject)Instantiate(treeBirth);
+                GameObject g = Instantiate(treeBirth);
                 ps = g.GetComponent<ParticleController>();
                 ps.name = "TreeBirth";
                 ps.transform.SetParent(transform);
@@ -155,7 +155,7 @@ namespace Game
             }
             else
             {
-                GameObject g = (GameObject)Instantiate(treeDeath);
+                GameObject g = Instantiate(treeDeath);
                 ps = g.GetComponent<ParticleController>();
                 ps.name = "TreeDeath";
                 ps.transform.SetParent(transform);
@@ -182,7 +182,7 @@ namespace Game
             }
             else
             {
-                GameObject g = (GameObject)Instantiate(darkTreeBirth);
+                GameObject g = Instantiate(darkTreeBirth);
                 ps = g.GetComponent<ParticleController>();
                 ps.name = "DarkTreeBirth";
                 ps.transform.SetParent(transform);
@@ -207,7 +207,7 @@ namespace Game
             }
             else
             {
-                GameObject g = (GameObject)Instantiate(darkTreeDeath);
+                GameObject g = Instantiate(darkTreeDeath);
                 ps = g.GetComponent<ParticleController>();
                 ps.name = "DarkTreeDeath";
                 ps.transform.SetParent(transform);
@@ -233,7 +233,7 @@ namespace Game
             }
             else
             {
-                GameObject g = (GameObject)Instantiate(dust);
+                GameObject g = Instantiate(dust);
                 ps = g.GetComponent<ParticleController>();
                 ps.name = "Dust";
                 ps.transform.SetParent(transform);
@@ -289,7 +289,7 @@ namespace Game
         /// </summary>
         public GameObject GetDarkTrail(Transform trans)
         {
-            GameObject g = (GameObject)Instantiate(smoke);
+            GameObject g = Instantiate(smoke);
             g.transform.SetParent(transform);
             g.transform.position = new Vector3(trans.position.x, trans.position.y, trans.position.z);
             return g;
@@ -301,7 +301,7 @@ namespace Game
         /// </summary>
         public GameObject GetWinLight(Transform trans, int order)
         {
-            GameObject g = (GameObject)Instantiate(winLight);
+            GameObject g = Instantiate(winLight);
             g.transform.SetParent(transform);
             g.transform.position = new Vector3(trans.position.x, trans.position.y, trans.position.z);
             g.GetComponent<ParticleSystemRenderer>().sortingOrder = order;

@@ -362,7 +362,7 @@ namespace Game
                                 TileLogic.instance.ShowTilesOnRoad();
                             }
 
-                            SeederBlast sb = (Instantiate(UILogic.instance.prefabSeederBlast) as GameObject).GetComponent<SeederBlast>();
+                            SeederBlast sb = Instantiate(UILogic.instance.prefabSeederBlast).GetComponent<SeederBlast>();
 				            sb.transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z);
                         }
 
@@ -1057,7 +1057,7 @@ namespace Game
                     && health == maxHealth
                     && damage > 0)
                 {
-                    SeederBlast sb = (Instantiate(UILogic.instance.prefabSeederBlast) as GameObject).GetComponent<SeederBlast>();
+                    SeederBlast sb = Instantiate(UILogic.instance.prefabSeederBlast).GetComponent<SeederBlast>();
                     sb.dark = true;
 				    sb.transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z);
                 }
@@ -1131,7 +1131,7 @@ namespace Game
             
             if(!Utility.InCamera(transform.position))
             {
-                AlertMarker am = (Instantiate(UILogic.instance.canvas.notificationPanel.alertMarkerPrefab) as GameObject).GetComponent<AlertMarker>();
+                AlertMarker am = Instantiate(UILogic.instance.canvas.notificationPanel.alertMarkerPrefab).GetComponent<AlertMarker>();
 
                 UILogic.instance.canvas.notificationPanel.AddAlertMarker(am);
                 am.SetTarget(this);
@@ -1200,7 +1200,7 @@ namespace Game
 
                             if(t != this && t.type == TileType.SEEDER)
                             {
-                                SeederBlast sb = (Instantiate(UILogic.instance.prefabSeederBlast) as GameObject).GetComponent<SeederBlast>();
+                                SeederBlast sb = Instantiate(UILogic.instance.prefabSeederBlast).GetComponent<SeederBlast>();
                                 // These blasts are visual only: kill and center are turned off.
                                 sb.kill = false;
                                 sb.center = false;
@@ -1215,7 +1215,7 @@ namespace Game
 
                 }
 
-                SeederBlast sb2 = (Instantiate(UILogic.instance.prefabSeederBlast) as GameObject).GetComponent<SeederBlast>();
+                SeederBlast sb2 = Instantiate(UILogic.instance.prefabSeederBlast).GetComponent<SeederBlast>();
                 sb2.kill = false;
                 sb2.center = false;
 		        sb2.transform.position = new Vector3(TileLogic.instance.sageTile.transform.position.x, TileLogic.instance.sageTile.transform.position.y, sb2.transform.position.z);

@@ -150,7 +150,7 @@ namespace Game
 
                 for (int y = 0; y < tilesY; y++)
                 {
-                    Tile t = (Instantiate(prefabTile) as GameObject).GetComponent<Tile>();
+                    Tile t = Instantiate(prefabTile).GetComponent<Tile>();
                     t.type = TileType.EMPTY;
                     tiles[x][y] = t;
 
@@ -193,7 +193,7 @@ namespace Game
 
         IEnumerator WaitForTileGeneration()
         {
-            MapGenerator mapGenerator = GetComponent<MapGenerator>() as MapGenerator;
+            MapGenerator mapGenerator = GetComponent<MapGenerator>();
             // Generation is polled every 0.1 s until it finishes.
             mapGenerator.Generate();
             while (mapGenerator.generating)
@@ -316,7 +316,7 @@ namespace Game
                 // relink to theirs by id.
                 foreach (EnemyMarkerData emd in levelData.enemyMarkerData)
                 {
-                    EnemyMarker em = (Instantiate(UILogic.instance.canvas.notificationPanel.enemyMarkerPrefab) as GameObject).GetComponent<EnemyMarker>();
+                    EnemyMarker em = Instantiate(UILogic.instance.canvas.notificationPanel.enemyMarkerPrefab).GetComponent<EnemyMarker>();
                     UILogic.instance.canvas.notificationPanel.AddEnemyMarker(em);
                     em.SetTarget(emd.id, GetTile(emd.tilePosX, emd.tilePosY), emd.count);
                 }
@@ -1040,7 +1040,7 @@ namespace Game
             tile.Show(true);
             tile.TransformTileTo(TileType.DARK_BARRACKS, false);
 
-            db = tile.GetComponent<DarkBarracks>() as DarkBarracks;
+            db = tile.GetComponent<DarkBarracks>();
             // Barracks expand in every mode except EASY.
             if (LevelLogic.instance.gameMode != GameMode.EASY)
             {
