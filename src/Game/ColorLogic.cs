@@ -230,17 +230,17 @@ namespace Game
                         // The win factor picks the palette: 0 or above gives 1, -1 up to 0 gives
                         // 2, -4 up to -1 gives 3, and below -4 gives 4. Example: -2.5 gives
                         // palette 3.
-                        float state = LevelLogic.instance.GetWinFactor();
+                        float winFactor = LevelLogic.instance.GetWinFactor();
 
-                        if (state >= 0)
+                        if (winFactor >= 0)
                         {
                             newColor = configColor1;
                         }
-                        else if (state >= -1)
+                        else if (winFactor >= -1)
                         {
                             newColor = configColor2;
                         }
-                        else if (state >= -4)
+                        else if (winFactor >= -4)
                         {
                             newColor = configColor3;
                         }
@@ -269,14 +269,14 @@ namespace Game
                 {
                     time += Time.deltaTime;
 
-                    bool redrawed = false;
+                    bool forceRedraw = false;
                     if (time > changeTime)
                     {
                         // Clamping to changeTime makes the last step land exactly on the
-                        // destination. redrawed forces one final repaint even while a repaint is
+                        // destination. forceRedraw forces one final repaint even while a repaint is
                         // running.
                         time = changeTime;
-                        redrawed = true;
+                        forceRedraw = true;
                     }
 
                     float factor = time / changeTime;
@@ -285,7 +285,7 @@ namespace Game
 
                     // The background follows every frame, but tile colours are only recomputed
                     // when no repaint is running, so repaints are not restarted every frame.
-                    if (!updatingColors || redrawed)
+                    if (!updatingColors || forceRedraw)
                     {
                         configColor.desertColor = Color.Lerp(departColor.desertColor, destinationColor.desertColor, factor);
                         configColor.grassColor = Color.Lerp(departColor.grassColor, destinationColor.grassColor, factor);
@@ -308,12 +308,12 @@ namespace Game
         /// darkRange is built only on the first call because its base colour comes from the UI
         /// config, not the palette.
         /// </summary>
-        private void GenerateRangeColors(bool first)
+        private void GenerateRangeColors(bool buildDarkRange)
         {
             // Generate clone of list
             desertRange = new List<Color>(colorRange);
             grassRange = new List<Color>(colorRange);
-            if (first)
+            if (buildDarkRange)
             {
                 darkRange = new List<Color>(colorRange);
             }
@@ -331,7 +331,7 @@ namespace Game
                     configColor.grassColor.r + change,
                     configColor.grassColor.g + change,
                     configColor.grassColor.b + change));
-                if (first)
+                if (buildDarkRange)
                 {
                     darkRange.Add(new Color(
                     UILogic.instance.config.darkColor.r + change,

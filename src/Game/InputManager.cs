@@ -17,8 +17,8 @@ namespace Game
 
             // Defaults describe active play: touch and wheel camera input on, camera presses on,
             // not paused.
-            bool hud = true;
-            bool camera = true;
+            bool canDragAndZoom = true;
+            bool canPress = true;
             bool pause = false;
 
             // Drag, pinch and wheel stay on while the pause panel is open but are blocked by any
@@ -28,7 +28,7 @@ namespace Game
                 UILogic.instance.canvas.tutorialPanel.waterPanel.activeSelf || UILogic.instance.canvas.tutorialPanel.nutrientsPanel.activeSelf ||
                 UILogic.instance.canvas.victoryPanel.gameObject.activeSelf || UILogic.instance.canvas.defeatPanel.gameObject.activeSelf)
             {
-                hud = false;
+                canDragAndZoom = false;
             }
 
             // Presses are blocked by the pause panel but only by the intro tutorial panel, so the
@@ -36,7 +36,7 @@ namespace Game
             if (!LevelLogic.instance.gameStarted || UILogic.instance.canvas.mainMenuPanel.gameObject.activeSelf || UILogic.instance.canvas.pausePanel.gameObject.activeSelf || UILogic.instance.canvas.tutorialPanel.introPanel.activeSelf ||
                 UILogic.instance.canvas.victoryPanel.gameObject.activeSelf || UILogic.instance.canvas.defeatPanel.gameObject.activeSelf)
             {
-                camera = false;
+                canPress = false;
             }
 
             if (UILogic.instance.canvas.mainMenuPanel.gameObject.activeSelf || UILogic.instance.canvas.pausePanel.gameObject.activeSelf)
@@ -51,10 +51,10 @@ namespace Game
                 pause = false;
             }
 
-            UILogic.instance.cameraLogic.canPress = camera;
-            UILogic.instance.cameraLogic.canDrag = hud;
-            UILogic.instance.cameraLogic.canPinch = hud;
-            UILogic.instance.cameraLogic.canWheel = hud;
+            UILogic.instance.cameraLogic.canPress = canPress;
+            UILogic.instance.cameraLogic.canDrag = canDragAndZoom;
+            UILogic.instance.cameraLogic.canPinch = canDragAndZoom;
+            UILogic.instance.cameraLogic.canWheel = canDragAndZoom;
 
             // Cursor confinement only applies on PC; it is released while paused or before the
             // game starts so menus can be reached outside the window.

@@ -18,14 +18,14 @@ namespace Game
         private float change;
         private float timeChange = 1f;
 
-        private int range;
+        private int rangeIndex;
 
         private void Awake()
         {
             parentTile = GetComponentInParent<Tile>();
             spriteRenderer = GetComponent<SpriteRenderer>();
 
-            range = Random.Range(0, ColorLogic.instance.colorRange);
+            rangeIndex = Random.Range(0, ColorLogic.instance.colorRange);
 
             // desertColor is still default here, so the real palette colour only arrives with the
             // first UpdateColors call.
@@ -42,9 +42,9 @@ namespace Game
             bool setDesert = activeColor == desertColor;
             bool setGrass = !setDesert && activeColor == grassColor;
 
-            this.darkColor = ColorLogic.instance.darkRange[range];
-            this.desertColor = ColorLogic.instance.desertRange[range];
-            this.grassColor = ColorLogic.instance.grassRange[range];
+            this.darkColor = ColorLogic.instance.darkRange[rangeIndex];
+            this.desertColor = ColorLogic.instance.desertRange[rangeIndex];
+            this.grassColor = ColorLogic.instance.grassRange[rangeIndex];
 
             if (setDark)
             {

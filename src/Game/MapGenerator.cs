@@ -525,7 +525,7 @@ namespace Game {
 			
 			BaseRandomer seedsRandomer = new BaseRandomer (4);
 			BaseRandomer waterRandomer = new BaseRandomer (4);
-			BaseRandomer nutriensRandomer = new BaseRandomer (4);
+			BaseRandomer nutrientsRandomer = new BaseRandomer (4);
 
 			TileInfo tile = null;
 			int qw = 4;
@@ -534,13 +534,13 @@ namespace Game {
 			for (int i = 0; i < rings.Count; i++) {
 
 				int waterCount = Mathf.RoundToInt (rings [i].resources.water);
-				int nutriendsCount = Mathf.RoundToInt (rings [i].resources.nutrients);
+				int nutrientsCount = Mathf.RoundToInt (rings [i].resources.nutrients);
 
 				// fails resets on any success. Two failed tries in a row abandon this attempt, and
 				// GenerateMap starts over.
 				int fails = 0;
 
-				while (waterCount + nutriendsCount > 0) {
+				while (waterCount + nutrientsCount > 0) {
 
 					if (waterCount > 0) {
 
@@ -564,17 +564,17 @@ namespace Game {
 					}
 
 
-					if (nutriendsCount > 0 && fails < 2) {
+					if (nutrientsCount > 0 && fails < 2) {
 
 						if (qn == 4) {
-							qn = nutriensRandomer.GetOrderedDivision ();
+							qn = nutrientsRandomer.GetOrderedDivision ();
 						}
                         tile = FindAdequateTile (TileType.NUTRIENT_AVAILABLE, qn, i, useQuadrants);
 						if (tile != null) {
 							ChangeTile (tile, TileType.NUTRIENT_AVAILABLE, false, string.Empty);
 							fails = 0;
 							qn = 4;
-							nutriendsCount--;
+							nutrientsCount--;
 						} else {
 							fails++;
 						}

@@ -23,9 +23,9 @@ namespace Game {
 
 		public void SetOrderInLayer(int order) {  // Set the order of the particles in the layer
 
-			foreach (ParticleSystemRenderer pSystem in GetComponentsInChildren <ParticleSystemRenderer>()) {  // For each particle system renderer...
+			foreach (ParticleSystemRenderer pRenderer in GetComponentsInChildren <ParticleSystemRenderer>()) {  // For each particle system renderer...
 
-				pSystem.sortingOrder = order;  // Set the order of the particles in the layer!
+				pRenderer.sortingOrder = order;  // Set the order of the particles in the layer!
 			}
 		}
 

@@ -745,25 +745,25 @@ namespace Game
                 // In developer mode, holding a digit or Delete while clicking forces a transform
                 // and skips cost and build checks. Without a shortcut key, a click toggles the
                 // build menu.
-                bool test = LevelLogic.instance.developerMode;
+                bool developerMode = LevelLogic.instance.developerMode;
 
-                if(test && Input.GetKey(KeyCode.Alpha1))
+                if(developerMode && Input.GetKey(KeyCode.Alpha1))
                     TransformTileTo(TileType.ROOTS, false);
-                else if(test && Input.GetKey(KeyCode.Alpha2))
+                else if(developerMode && Input.GetKey(KeyCode.Alpha2))
                 {
                     if(type == TileType.WATER_AVAILABLE)
                         TransformTileTo(TileType.WATER_EXTRACTOR, false);
                     else
                         TransformTileTo(TileType.WATER_AVAILABLE, false);
                 }
-                else if(test && Input.GetKey(KeyCode.Alpha3))
+                else if(developerMode && Input.GetKey(KeyCode.Alpha3))
                 {
                     if(type == TileType.NUTRIENT_AVAILABLE)
                         TransformTileTo(TileType.NUTRIENT_EXTRACTOR, false);
                     else
                         TransformTileTo(TileType.NUTRIENT_AVAILABLE, false);
                 }
-                else if(test && Input.GetKey(KeyCode.Alpha4))
+                else if(developerMode && Input.GetKey(KeyCode.Alpha4))
                 {
                     // firstConstructed is forced back on so the shortcut replays the first-build
                     // blast and road.
@@ -774,12 +774,12 @@ namespace Game
                         TransformTileTo(TileType.SEEDER_AVAILABLE, false);
 
                 }
-                else if(test && Input.GetKey(KeyCode.Alpha5))
+                else if(developerMode && Input.GetKey(KeyCode.Alpha5))
                 {
                     TransformTileTo(TileType.PROTECTOR, false);
 
                 }
-                else if(test && Input.GetKey(KeyCode.Alpha6))
+                else if(developerMode && Input.GetKey(KeyCode.Alpha6))
                 {
                     if(type == TileType.PURIFY_AVAILABLE)
                         TransformTileTo(TileType.PURIFY, false);
@@ -787,23 +787,23 @@ namespace Game
                         TransformTileTo(TileType.PURIFY_AVAILABLE, false);
 
                 }
-                else if(test && Input.GetKey(KeyCode.Alpha7))
+                else if(developerMode && Input.GetKey(KeyCode.Alpha7))
                 {
                     TransformTileTo(TileType.BARRACKS, false);
                 }
-                else if(test && Input.GetKey(KeyCode.Alpha8))
+                else if(developerMode && Input.GetKey(KeyCode.Alpha8))
                 {
                     TransformTileTo(TileType.DARK_BARRACKS, false);
                 }
-                else if(test && Input.GetKey(KeyCode.Alpha9))
+                else if(developerMode && Input.GetKey(KeyCode.Alpha9))
                 {
                     TransformTileTo(TileType.DARK_PROTECTOR, false);
                 }
-                else if(test && Input.GetKey(KeyCode.Alpha0))
+                else if(developerMode && Input.GetKey(KeyCode.Alpha0))
                 {
                     TransformTileTo(TileType.DARK_SAGE, false);
                 }
-                else if(test && Input.GetKey(KeyCode.Delete))
+                else if(developerMode && Input.GetKey(KeyCode.Delete))
                 {
                     TransformTileTo(TileType.EMPTY, false);
                     UpdateProgressBar();

@@ -1120,7 +1120,7 @@ namespace Game
         /// <summary>
         /// Toggles input on every tile and on the back plane together.
         /// </summary>
-        public void InteractiveTiles(bool interecative)
+        public void InteractiveTiles(bool interactive)
         {
             if (tiles != null)
             {
@@ -1130,13 +1130,13 @@ namespace Game
                     {
                         for (int y = 0; y < tiles[x].Length; y++)
                         {
-                            tiles[x][y].interactive = interecative;
+                            tiles[x][y].interactive = interactive;
                         }
                     }
                 }
             }
 
-            backPlane.interactive = interecative;
+            backPlane.interactive = interactive;
         }
 
         /// <summary>
