@@ -291,7 +291,7 @@ namespace Game
         {
             GameObject g = Instantiate(smoke);
             g.transform.SetParent(transform);
-            g.transform.position = new Vector3(trans.position.x, trans.position.y, trans.position.z);
+            g.transform.position = trans.position;
             return g;
         }
 
@@ -303,7 +303,7 @@ namespace Game
         {
             GameObject g = Instantiate(winLight);
             g.transform.SetParent(transform);
-            g.transform.position = new Vector3(trans.position.x, trans.position.y, trans.position.z);
+            g.transform.position = trans.position;
             g.GetComponent<ParticleSystemRenderer>().sortingOrder = order;
             return g;
         }

@@ -74,17 +74,14 @@ namespace Game
 		}
 
 		public MapResources GetCost(TileType type, List<Tile> path, Tile tileToBuild){
-			// what is the cost of this tile
-			TileType purpose = type;
-
 			// what is the cost of this tile?
 			MapResources resources = null; 
 
-			if (purpose == TileType.BARRACKS) {
+			if (type == TileType.BARRACKS) {
 				resources = LevelLogic.instance.config.barracks_cost;
-			} else if (purpose == TileType.NUTRIENT_EXTRACTOR) {
+			} else if (type == TileType.NUTRIENT_EXTRACTOR) {
 				resources = LevelLogic.instance.config.nutrientsExtractor_cost;
-			} else if (purpose == TileType.PROTECTOR) {
+			} else if (type == TileType.PROTECTOR) {
 				resources = LevelLogic.instance.config.protector_cost;
 				// if its to purify then add the cost
 				if (tileToBuild != null && tileToBuild.type == TileType.PURIFY_AVAILABLE) {
@@ -95,11 +92,11 @@ namespace Game
 						water = resources.water + purifyResources.water
 					};
 				}
-			} else if (purpose == TileType.SEEDER) {
+			} else if (type == TileType.SEEDER) {
 				resources = LevelLogic.instance.config.seeder_cost;
-			} else if (purpose == TileType.WATER_EXTRACTOR) {
+			} else if (type == TileType.WATER_EXTRACTOR) {
 				resources = LevelLogic.instance.config.waterExtractor_cost;
-			} else if (purpose == TileType.ROOTS) {
+			} else if (type == TileType.ROOTS) {
 				resources = LevelLogic.instance.config.roots_cost;
 			}
 

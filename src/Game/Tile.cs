@@ -363,7 +363,7 @@ namespace Game
                             }
 
                             SeederBlast sb = Instantiate(UILogic.instance.prefabSeederBlast).GetComponent<SeederBlast>();
-				            sb.transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z);
+				            sb.transform.position = transform.position;
                         }
 
                         // The barracks unlock needs a seeder count set by difficulty, with its own
@@ -1023,12 +1023,10 @@ namespace Game
                     // reversed order with the structure queued last, so it is built only after the
                     // road to it.
                     path.Reverse();
-                    float t = 0;
 
                     foreach(Tile tile in path)
                     {
                         TileLogic.instance.delayBuild.Add(TileType.ROOTS, tile);
-                        t += 0.8f;
                     }
 
                     // With a path, the structure itself also goes through the delayed-build queue
@@ -1059,7 +1057,7 @@ namespace Game
                 {
                     SeederBlast sb = Instantiate(UILogic.instance.prefabSeederBlast).GetComponent<SeederBlast>();
                     sb.dark = true;
-				    sb.transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z);
+				    sb.transform.position = transform.position;
                 }
 
                 health -= damage;

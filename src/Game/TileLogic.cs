@@ -561,9 +561,7 @@ namespace Game
         /// </summary>
         public void MakeRoad(Tile from, Tile targetTile)
         {
-            List<Tile> tiles = null;
-
-            tiles = FindPathForRoad(from, targetTile);
+            List<Tile> tiles = FindPathForRoad(from, targetTile);
 
             if (tiles != null)
             {
@@ -1237,24 +1235,24 @@ namespace Game
 
             if (pathTileType != TileType.EMPTY)
             {
-                if (this.tiles != null)
+                if (tiles != null)
                 {
-                    for (int x = 0; x < this.tiles.Length; x++)
+                    for (int x = 0; x < tiles.Length; x++)
                     {
-                        if (this.tiles[x] != null)
+                        if (tiles[x] != null)
                         {
-                            for (int y = 0; y < this.tiles[x].Length; y++)
+                            for (int y = 0; y < tiles[x].Length; y++)
                             {
-                                if (this.tiles[x][y].type == pathTileType)
+                                if (tiles[x][y].type == pathTileType)
                                 {
-                                    this.tiles[x][y].darkTile = true;
-                                    if (this.tiles[x][y].name.Contains(TileType.PURIFY.ToString()))
+                                    tiles[x][y].darkTile = true;
+                                    if (tiles[x][y].name.Contains(TileType.PURIFY.ToString()))
                                     {
-                                        this.tiles[x][y].TransformTileTo(TileType.PURIFY_AVAILABLE, true);
+                                        tiles[x][y].TransformTileTo(TileType.PURIFY_AVAILABLE, true);
                                     }
                                     else
                                     {
-                                        this.tiles[x][y].TransformTileTo(TileType.EMPTY, true);
+                                        tiles[x][y].TransformTileTo(TileType.EMPTY, true);
                                     }
                                 }
                             }
@@ -1274,8 +1272,7 @@ namespace Game
         {
             for (int t = 0; t < 4; t++)
             {
-                Tile tile = null;
-                tile = GetTileByName("Tile_" + MapSpecialType.DB_SECOND.ToString() + "_" + t);
+                Tile tile = GetTileByName("Tile_" + MapSpecialType.DB_SECOND.ToString() + "_" + t);
                 if (tile != null)
                 {
                     if (tile.inRoad && !tile.darkTile)
