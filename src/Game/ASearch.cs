@@ -30,7 +30,7 @@ namespace Game
 		public int hCost;
 
 		/// <summary>
-		/// The epxloring cost.
+		/// The exploring cost.
 		/// </summary>
 		public int fCost
 		{

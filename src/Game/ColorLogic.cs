@@ -112,7 +112,7 @@ namespace Game
             else
             {
                 // Is and attack game
-                if (Game.LevelLogic.instance.IsAttackGame())
+                if (LevelLogic.instance.IsAttackGame())
                 {
                     destinationColor = configColor4;
                 }
@@ -149,7 +149,7 @@ namespace Game
         private void Update()
         {
             
-            if(Game.LevelLogic.instance.developerMode)
+            if(LevelLogic.instance.developerMode)
             {
                 // Deselect developer color
                 if (Input.GetKeyDown(KeyCode.R))

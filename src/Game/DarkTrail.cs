@@ -57,7 +57,7 @@ namespace Game {  // The beginning of our Game namespace; as the name impluies, 
 			// vanishing on arrival.
 			if (!ps.IsAlive(true)) {  // Once all the particles are done rendering...
 
-				UnityEngine.Object.Destroy(this.gameObject);  // It needs to be removed from memory!
+				Destroy(gameObject);  // It needs to be removed from memory!
 			}
 		}
 	}

@@ -63,23 +63,23 @@ namespace Game
         {
             if (parentTile.type == TileType.WATER_AVAILABLE || parentTile.type == TileType.WATER_EXTRACTOR)
             {
-                this.spriteRenderer.color = ColorLogic.instance.configColor.waterExtractorColor;
+                spriteRenderer.color = ColorLogic.instance.configColor.waterExtractorColor;
             }
             else if (parentTile.type == TileType.NUTRIENT_AVAILABLE || parentTile.type == TileType.NUTRIENT_EXTRACTOR)
             {
-                this.spriteRenderer.color = ColorLogic.instance.configColor.nutrientsExtractorColor;
+                spriteRenderer.color = ColorLogic.instance.configColor.nutrientsExtractorColor;
             }
             else if (parentTile.type == TileType.SEEDER_AVAILABLE || parentTile.type == TileType.SEEDER)
             {
-                this.spriteRenderer.color = UILogic.instance.config.seederColor;
+                spriteRenderer.color = UILogic.instance.config.seederColor;
             }
             else if (parentTile.type == TileType.PURIFY_AVAILABLE || parentTile.type == TileType.PURIFY)
             {
-                this.spriteRenderer.color = UILogic.instance.config.purifyColor;
+                spriteRenderer.color = UILogic.instance.config.purifyColor;
             }
             else
             {
-                this.spriteRenderer.color = Color.white;
+                spriteRenderer.color = Color.white;
             }
         }
     }

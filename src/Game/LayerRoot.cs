@@ -119,7 +119,7 @@ namespace Game
                 StartCoroutine("WaitOut");
             }
         }
-        private System.Collections.IEnumerator WaitOut()
+        private IEnumerator WaitOut()
         {
             yield return new WaitForSeconds(1f);
             EndTransformOut();
@@ -177,7 +177,7 @@ namespace Game
                 StartCoroutine("WaitIn");
             }
         }
-        private System.Collections.IEnumerator WaitIn()
+        private IEnumerator WaitIn()
         {
             yield return new WaitForSeconds(1f);
             EndTransformIn();

@@ -90,7 +90,7 @@ namespace Game
                 StartCoroutine("WaitOut");
             }
         }
-        private System.Collections.IEnumerator WaitOut()
+        private IEnumerator WaitOut()
         {
             yield return new WaitForSeconds(1.5f);
             EndTransformOut();
@@ -163,7 +163,7 @@ namespace Game
                 StartCoroutine("WaitIn");
             }
         }
-        private System.Collections.IEnumerator WaitIn()
+        private IEnumerator WaitIn()
         {
             yield return new WaitForSeconds(1.5f);
             EndTransformIn();

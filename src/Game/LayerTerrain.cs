@@ -42,9 +42,9 @@ namespace Game
             bool setDesert = activeColor == desertColor;
             bool setGrass = !setDesert && activeColor == grassColor;
 
-            this.darkColor = ColorLogic.instance.darkRange[rangeIndex];
-            this.desertColor = ColorLogic.instance.desertRange[rangeIndex];
-            this.grassColor = ColorLogic.instance.grassRange[rangeIndex];
+            darkColor = ColorLogic.instance.darkRange[rangeIndex];
+            desertColor = ColorLogic.instance.desertRange[rangeIndex];
+            grassColor = ColorLogic.instance.grassRange[rangeIndex];
 
             if (setDark)
             {
@@ -61,7 +61,7 @@ namespace Game
             // Mid-fade tiles are left alone; Update finishes the fade toward the new activeColor.
             if (!parentTile.gameObject.activeSelf || change == 0)
             {
-                this.spriteRenderer.color = activeColor;
+                spriteRenderer.color = activeColor;
             }
         }
 
@@ -73,7 +73,7 @@ namespace Game
             {
                 if (activeColor != grassColor)
                 {
-                    this.activeColor = grassColor;
+                    activeColor = grassColor;
                     change = timeChange;
                 }
             }
@@ -81,7 +81,7 @@ namespace Game
             {
                 if (activeColor != darkColor)
                 {
-                    this.activeColor = darkColor;
+                    activeColor = darkColor;
                     change = timeChange;
                 }
             }
@@ -89,7 +89,7 @@ namespace Game
             {
                 if (activeColor != desertColor)
                 {
-                    this.activeColor = desertColor;
+                    activeColor = desertColor;
                     change = timeChange;
                 }
             }

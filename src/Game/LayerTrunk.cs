@@ -39,7 +39,7 @@ namespace Game
                 StartCoroutine("WaitOut");
             }
         }
-        private System.Collections.IEnumerator WaitOut()
+        private IEnumerator WaitOut()
         {
             yield return new WaitForSeconds(1f);
             EndTransformOut();
@@ -83,7 +83,7 @@ namespace Game
                 StartCoroutine("WaitIn");
             }
         }
-        private System.Collections.IEnumerator WaitIn()
+        private IEnumerator WaitIn()
         {
             yield return new WaitForSeconds(1f);
             EndTransformIn();

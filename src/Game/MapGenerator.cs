@@ -144,7 +144,7 @@ namespace Game {
                 {
                     TileInfo tile = tiles[x][y];
                     // Land and DB tiles keep type EMPTY, so they are kept here through their name.
-                    if (tile.type != TileType.EMPTY || tile.darkTile || tile.name != System.String.Empty)
+                    if (tile.type != TileType.EMPTY || tile.darkTile || tile.name != string.Empty)
                     {
                         generatedTiles.Add(tile);
                     }
@@ -515,10 +515,10 @@ namespace Game {
         /// </summary>
         void GenerateSurroundResources(TileInfo t)
         {
-            ChangeTile(GetTile(t.posX + 2, t.posY), TileType.NUTRIENT_AVAILABLE, false, System.String.Empty);
-            ChangeTile(GetTile(t.posX - 2, t.posY), TileType.NUTRIENT_AVAILABLE, false, System.String.Empty);
-            ChangeTile(GetTile(t.posX, t.posY + 2), TileType.WATER_AVAILABLE, false, System.String.Empty);
-            ChangeTile(GetTile(t.posX, t.posY - 2), TileType.WATER_AVAILABLE, false, System.String.Empty);
+            ChangeTile(GetTile(t.posX + 2, t.posY), TileType.NUTRIENT_AVAILABLE, false, string.Empty);
+            ChangeTile(GetTile(t.posX - 2, t.posY), TileType.NUTRIENT_AVAILABLE, false, string.Empty);
+            ChangeTile(GetTile(t.posX, t.posY + 2), TileType.WATER_AVAILABLE, false, string.Empty);
+            ChangeTile(GetTile(t.posX, t.posY - 2), TileType.WATER_AVAILABLE, false, string.Empty);
         }
 
 		private IEnumerator GenerateResourceTiles (bool useQuadrants) {

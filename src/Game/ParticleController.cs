@@ -43,9 +43,8 @@ namespace Game {
 				pSystem.Play();  // Play the particle effects!
 			}
 
-			this.gameObject.SetActive(true);  // Make sure the particle controller is active
+			gameObject.SetActive(true);  // Make sure the particle controller is active
 
-			// Started by name so StopAllCoroutines above can stop it.
 			StartCoroutine("CheckIfAlive");  // Initialize the coroutine to check if the particle effects are still going
 		}
 
@@ -67,7 +66,7 @@ namespace Game {
 
 					else {  // Otherwise they're not pooled...
 
-						UnityEngine.Object.Destroy(this.gameObject);  // Destroy the object (memory management ain't nothing to go around here)!
+						Destroy(gameObject);  // Destroy the object (memory management ain't nothing to go around here)!
 					}
 				}
 			}
