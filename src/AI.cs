@@ -184,7 +184,7 @@ public class AI : Base.BaseMonoBehaviour
 
                     // Try to generate new protector
                     if (darkBarracksTiles.Count > protectorsSpawned
-                        && Game.LevelLogic.instance.darkkBarracksSpawned <= Game.LevelLogic.instance.arriveList.Count)
+                        && Game.LevelLogic.instance.darkBarracksSpawned <= Game.LevelLogic.instance.arriveList.Count)
                     {
                         // Solo si no esta construyendo algo ya
                         if (!buildingProtector)

@@ -33,7 +33,7 @@ namespace Tests
             Play.Do("press IntroContinue", "wait 1", "tap " + root.posX + " " + root.posY, "press Roots", "wait 1");
             LevelLogic.instance.spawnTime = LevelLogic.instance.arriveList[0] - 1;
             Play.Do("wait 3");
-            Assert.True(LevelLogic.instance.darkkBarracksSpawned > 0);
+            Assert.True(LevelLogic.instance.darkBarracksSpawned > 0);
         }
 
         // MAIN MENU -------------------------------------------------------------------------------
@@ -369,7 +369,7 @@ namespace Tests
             Change(s => s.easyCompleted = s.normalCompleted = true);
             PlayDefendUntilDarkBarracksArrive();
             LevelLogic level = LevelLogic.instance;
-            int spawned = level.darkkBarracksSpawned;
+            int spawned = level.darkBarracksSpawned;
             var order = level.arriveOrder.ToList();
             var dark = TileLogic.instance.tiles.SelectMany(r => r).Where(t => t.type == TileType.DARK_BARRACKS).Select(t => (t.posX, t.posY)).ToList();
             int markers = UILogic.instance.canvas.notificationPanel.enemyMarkers.Count;
@@ -383,7 +383,7 @@ namespace Tests
             level = LevelLogic.instance;
             Assert.True(level.loaded);
             Assert.Equal(GameMode.DEFEND_NORMAL, level.gameMode);
-            Assert.Equal(spawned, level.darkkBarracksSpawned);
+            Assert.Equal(spawned, level.darkBarracksSpawned);
             Assert.Equal(order, level.arriveOrder);
             Assert.Equal(dark, TileLogic.instance.tiles.SelectMany(r => r).Where(t => t.type == TileType.DARK_BARRACKS).Select(t => (t.posX, t.posY)).ToList());
             Assert.Equal(markers, UILogic.instance.canvas.notificationPanel.enemyMarkers.Count);

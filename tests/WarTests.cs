@@ -45,11 +45,11 @@ namespace Tests
             StartDefend();
             Level.spawnTime = Level.arriveList[0] - 0.5f;
             Play.Do("wait 1");
-            Assert.Equal(0, Level.darkkBarracksSpawned);
+            Assert.Equal(0, Level.darkBarracksSpawned);
 
             BuildRootsBySage();
 
-            Assert.Equal(1, Level.darkkBarracksSpawned);
+            Assert.Equal(1, Level.darkBarracksSpawned);
             Assert.Single(DarkBarracksTiles());
             Assert.Equal(DarkBarracksTiles()[0], Level.GetComponent<AI>().darkBarracksTiles[0].parentTile);
             Assert.Single(Canvas.notificationPanel.GetComponentsInChildren<EnemyMarker>());
@@ -257,7 +257,7 @@ namespace Tests
 
             // A game saved once a dark barracks has come is continued at the next start, where End
             // makes it build again.
-            Assert.True(Play.Until(() => Level.darkkBarracksSpawned > 0, 300));
+            Assert.True(Play.Until(() => Level.darkBarracksSpawned > 0, 300));
             Play.Do("key P", "press SaveQuit");
             Play.Boot(developer: true, data: Application.persistentDataPath);
             Play.Do("press Continue", "wait 1");

@@ -49,7 +49,7 @@ namespace Game
         [HideInInspector]
         public UnlockedStructures unlockedStructures;
         [HideInInspector]
-        public int darkkBarracksSpawned;
+        public int darkBarracksSpawned;
         [HideInInspector]
         public bool gameStarted;
         [HideInInspector]
@@ -146,7 +146,7 @@ namespace Game
                 endStats = levelData.endStats;
                 gameMode = levelData.gameMode;
                 maxSeeders = levelData.maxSeeders;
-                darkkBarracksSpawned = levelData.darkBarracksSpawned;
+                darkBarracksSpawned = levelData.darkBarracksSpawned;
                 gameTime = levelData.gameTime;
                 spawnTime = levelData.spawnTime;
                 pauseTime = levelData.pauseTime;
@@ -182,7 +182,7 @@ namespace Game
                 constructed = new ConstructedStructures();
                 SetUnlockedStructures();
                 endStats = new EndStats();
-                darkkBarracksSpawned = 0;
+                darkBarracksSpawned = 0;
                 gameTime = 0f;
                 spawnTime = 0f;
                 pauseTime = 0f;
@@ -940,7 +940,7 @@ namespace Game
             {
                 // Once every entry in arriveList has spawned, the spawn panel stays hidden for the
                 // rest of the round.
-                if (darkkBarracksSpawned < arriveList.Count)
+                if (darkBarracksSpawned < arriveList.Count)
                 {
                     // The arrival clock only runs while pauseTime has drained to zero, so
                     // pauseTime delays the next dark barracks without stopping gameTime.
@@ -950,16 +950,16 @@ namespace Game
                     int previousTime = 0;
 
                     // Arrival deadlines are cumulative: the next arrival is due at the sum of
-                    // arriveList[0..darkkBarracksSpawned], and the previous one at the sum before
+                    // arriveList[0..darkBarracksSpawned], and the previous one at the sum before
                     // it. For example, with arriveList {60, 45, 30} and one barracks already
                     // spawned, arriveTime is 105 and previousTime is 60.
-                    for (int i=0; i<=darkkBarracksSpawned; i++)
+                    for (int i=0; i<=darkBarracksSpawned; i++)
                     {
                         if (i < arriveList.Count)
                         {
                             arriveTime += arriveList[i];
 
-                            if (i < darkkBarracksSpawned)
+                            if (i < darkBarracksSpawned)
                                 previousTime += arriveList[i];
                         }
                     }
@@ -1009,20 +1009,20 @@ namespace Game
 
             // The marker is given the index before the counter is incremented, so the first
             // barracks gets 0.
-            marker.SetTarget(darkkBarracksSpawned, tile.parentTile, 1);
+            marker.SetTarget(darkBarracksSpawned, tile.parentTile, 1);
             tile.enemyMarker = marker;
             
-            darkkBarracksSpawned++;
+            darkBarracksSpawned++;
 
             // In classic modes the warning only appears from the MEDITATE tutorial step onward,
             // and it repeats on every arrival after that. Other modes warn only on the first
             // arrival. The expression relies on && binding tighter than ||.
-            if (IsClassicGame() && UILogic.instance.canvas.tutorialPanel.stepClassic >= TutorialStepClassic.MEDITATE || !IsClassicGame() && darkkBarracksSpawned == 1)
+            if (IsClassicGame() && UILogic.instance.canvas.tutorialPanel.stepClassic >= TutorialStepClassic.MEDITATE || !IsClassicGame() && darkBarracksSpawned == 1)
                 UILogic.instance.canvas.warningPanel.ShowWarning();
 
             // Classic modes show a trail for every barracks. Other modes only show one for the
             // first.
-            if (IsClassicGame() || darkkBarracksSpawned == 1)
+            if (IsClassicGame() || darkBarracksSpawned == 1)
             {
                 tile.ShowTrail();
             }

@@ -222,7 +222,7 @@ namespace Game
 				returnData.constructed = LevelLogic.instance.constructed;
 				returnData.unlocked = LevelLogic.instance.unlockedStructures;
 				returnData.endStats = LevelLogic.instance.endStats;
-				returnData.darkBarracksSpawned = LevelLogic.instance.darkkBarracksSpawned;
+				returnData.darkBarracksSpawned = LevelLogic.instance.darkBarracksSpawned;
 				returnData.gameTime = LevelLogic.instance.gameTime;
 				returnData.maxSeeders = LevelLogic.instance.maxSeeders;
 

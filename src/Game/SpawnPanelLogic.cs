@@ -27,7 +27,7 @@ namespace Game
             {
                 // Classic games always show the timer. Other modes show it only until the first
                 // dark barracks has spawned.
-                if (LevelLogic.instance.IsClassicGame() || LevelLogic.instance.darkkBarracksSpawned == 0)
+                if (LevelLogic.instance.IsClassicGame() || LevelLogic.instance.darkBarracksSpawned == 0)
                 {
                     // Skipped when already active, so repeated Show(true) calls do not restart the
                     // transition.

@@ -305,7 +305,7 @@ namespace Game
                         {
                             // Victory in classic and defend games needs every scheduled dark
                             // barracks to have spawned and none to be left standing.
-                            if(LevelLogic.instance.darkkBarracksSpawned >= LevelLogic.instance.arriveList.Count
+                            if(LevelLogic.instance.darkBarracksSpawned >= LevelLogic.instance.arriveList.Count
                             && LevelLogic.instance.constructed.darkBarracks <= 0)
                                 UILogic.instance.canvas.victoryPanel.Show(true);
                         }

@@ -1012,8 +1012,8 @@ namespace Game
 
             // arriveOrder must hold an entry for the current spawn count. The first four spawns
             // use DB_FIRST spots, later ones DB_SECOND.
-            int o = LevelLogic.instance.arriveOrder[LevelLogic.instance.darkkBarracksSpawned];
-            if (LevelLogic.instance.darkkBarracksSpawned < 4)
+            int o = LevelLogic.instance.arriveOrder[LevelLogic.instance.darkBarracksSpawned];
+            if (LevelLogic.instance.darkBarracksSpawned < 4)
             {
                 tile = GetTileByName("Tile_" + MapSpecialType.DB_FIRST.ToString() + "_" + o);
             }

@@ -327,7 +327,7 @@ namespace Game
                         stepClassic = TutorialStepClassic.GATHER;
                         HidePanels();
                     }
-                    if (stepClassic == TutorialStepClassic.GATHER && LevelLogic.instance.darkkBarracksSpawned > 0)
+                    if (stepClassic == TutorialStepClassic.GATHER && LevelLogic.instance.darkBarracksSpawned > 0)
                     {
                         stepClassic = TutorialStepClassic.PROTECTOR_DIALOG;
                         HidePanels();
@@ -521,7 +521,7 @@ namespace Game
                         if (!protectorDialogPanel.activeSelf)
                         {
                             // This assumes a DarkBarracks exists. GATHER only advances once
-                            // darkkBarracksSpawned is above zero. If none is found,
+                            // darkBarracksSpawned is above zero. If none is found,
                             // FindObjectOfType returns null and .gameObject throws.
                             GameObject go = FindObjectOfType<DarkBarracks>().gameObject;
                             if (UILogic.instance.cameraLogic.cam.orthographicSize < UILogic.instance.cameraLogic.zoomMax / 2)
