@@ -32,7 +32,7 @@ public class AI : Base.BaseMonoBehaviour
     private int protectorsSpawned;
     /// <summary>
     /// Checked before starting or expanding a protector, and cleared when one finishes building.
-    /// Nothing shown sets it to true, so as written those checks always pass.
+    /// Nothing sets it to true, so those checks always pass.
     /// </summary>
     private bool buildingProtector = false;
 
@@ -258,8 +258,7 @@ public class AI : Base.BaseMonoBehaviour
         }
         else
         {
-            // The second semicolon is an empty statement and has no effect.
-            this.enabled = false; ;
+            this.enabled = false;
         }
     }
 

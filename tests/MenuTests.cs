@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Analytics;
-using Base;
 using Game;
 using Xunit;
 
@@ -12,7 +11,7 @@ namespace Tests
     {
         static SettingsData Settings => SaveData.GetSettingsData();
 
-        static bool Paused => BaseSingleton<StateManager>.instance.paused;
+        static bool Paused => StateManager.instance.paused;
 
         static (string name, System.Collections.Generic.IDictionary<string, object> data)[] Events(string name)
         {

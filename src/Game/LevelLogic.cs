@@ -115,7 +115,7 @@ namespace Game
         private void Start()
         {
             if (pc && steamEnabled)
-                BaseSingleton<SocialManager>.instance.InitSteam();
+                SocialManager.instance.InitSteam();
             
             // The mode has to be chosen before Init, because SetUnlockedStructures and the
             // tutorial setup branch on gameMode. A loaded save then overwrites it with its own
@@ -641,7 +641,7 @@ namespace Game
 
         private void Update()
         {
-            if (!BaseSingleton<StateManager>.instance.paused && gameStarted)
+            if (!StateManager.instance.paused && gameStarted)
             {
                 // Time.timeScale is only applied while the game runs unpaused. Outside that,
                 // whatever another component set is left alone.
@@ -835,7 +835,7 @@ namespace Game
 
                     if (Input.GetKeyDown(KeyCode.N))
                     {
-                        Barracks[] barracks = FindObjectsOfType<Barracks>() as Barracks[];
+                        Barracks[] barracks = FindObjectsOfType<Barracks>();
 
                         // Each barracks is moved half a cycle forward on its timer.
                         foreach (Barracks barrack in barracks)
@@ -844,7 +844,7 @@ namespace Game
 
                     if (Input.GetKeyDown(KeyCode.M))
                     {
-                        DarkBarracks[] darkBarracks = FindObjectsOfType<DarkBarracks>() as DarkBarracks[];
+                        DarkBarracks[] darkBarracks = FindObjectsOfType<DarkBarracks>();
 
                         foreach (DarkBarracks darkBarrack in darkBarracks)
                             darkBarrack.time += config.darkBarracks_cycle / 2f;
@@ -855,16 +855,16 @@ namespace Game
             if (gameStarted)
             {
                 // Escape can only close the pause panel and never open it. P and Pause can do
-                // both. The second check sees the paused state left by the first only if Pause
-                // changes StateManager in the same call, so with the code shown, one key press is
-                // not obviously going to toggle twice.
+                // both. Pause does not change StateManager (InputManager does, in its own Update),
+                // so the second check still reads the paused state from before the key press and
+                // one key press does not toggle twice.
                 if (Input.GetKeyDown(KeyCode.P) || Input.GetKeyDown(KeyCode.Pause) || Input.GetKeyDown(KeyCode.Escape))
                 {
-                    if (UILogic.instance.canvas.pausePanel.gameObject.activeSelf && BaseSingleton<StateManager>.instance.paused)
+                    if (UILogic.instance.canvas.pausePanel.gameObject.activeSelf && StateManager.instance.paused)
                     {
                         // This marks the key press as a UI click, so other input handling reads it
                         // as one.
-                        BaseSingleton<InputManager>.instance.uiClicked = true;
+                        InputManager.instance.uiClicked = true;
                         UILogic.instance.PlaySound("click");
                         Pause(false, false);
                     }
@@ -872,9 +872,9 @@ namespace Game
 
                 if (Input.GetKeyDown(KeyCode.P) || Input.GetKeyDown(KeyCode.Pause))
                 {
-                    if (!UILogic.instance.canvas.pausePanel.gameObject.activeSelf && !BaseSingleton<StateManager>.instance.paused)
+                    if (!UILogic.instance.canvas.pausePanel.gameObject.activeSelf && !StateManager.instance.paused)
                     {
-                        BaseSingleton<InputManager>.instance.uiClicked = true;
+                        InputManager.instance.uiClicked = true;
                         UILogic.instance.PlaySound("click");
                         Pause(true, true);
                     }
