@@ -11,14 +11,14 @@ namespace Base
         public SpriteRenderer bar;  // the fill; when unset, the first SpriteRenderer in the bar
 
         float fullScaleX = -1f;
-        float value = 1f;
+        float current = 1f;
 
         public float percent
         {
-            get { return value; }
+            get { return current; }
             set
             {
-                this.value = value;
+                current = value;
                 Transform fill = Bar().transform;
                 if (fullScaleX < 0f)
                     fullScaleX = fill.localScale.x;

@@ -99,9 +99,9 @@ namespace Game
                         bool heavy = interval % LevelLogic.instance.config.darkBarracks_heavyInterval == 0;
                         if (heavy)
                         {
-                            DarkHeavy soldier = UnitLogic.instance.GetDarkHeavy(false);
-                            soldier.transform.position = new Vector3(transform.position.x, transform.position.y - 0.2f, soldier.transform.position.z);
-                            soldier.standingTile = parentTile;
+                            DarkHeavy darkHeavy = UnitLogic.instance.GetDarkHeavy(false);
+                            darkHeavy.transform.position = new Vector3(transform.position.x, transform.position.y - 0.2f, darkHeavy.transform.position.z);
+                            darkHeavy.standingTile = parentTile;
                         }
                         else
                         {

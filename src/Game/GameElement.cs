@@ -63,7 +63,7 @@ namespace Game {  // The beginning of our Game namespace; as the name impluies, 
 
 				if (healthBarObject == null) {  // Checks whether the element's health bar has not been instantiated
 
-					healthBarObject = (GameObject)Instantiate(UILogic.instance.prefabHealthFillBar);  // Instantiates a bar prefab and assigns it to our game object reference for the element's health bar
+					healthBarObject = Instantiate(UILogic.instance.prefabHealthFillBar);  // Instantiates a bar prefab and assigns it to our game object reference for the element's health bar
 					healthBar = healthBarObject.GetComponentInChildren<Base.BaseFillBar2D>();  // Assigns the UI reference for the element's health bar
 					healthBar.SetParent(this.gameObject);  // Parents the UI element to the GameElement object
 
@@ -105,7 +105,7 @@ namespace Game {  // The beginning of our Game namespace; as the name impluies, 
 
 				if (progressBarObject == null) {  // Checks whether the element's progress bar has not been instantiated
 
-					progressBarObject = (GameObject)Instantiate(UILogic.instance.prefabProgressFillBar);  // Instantiates a bar prefab and assigns it to our game object reference for the element's progress bar
+					progressBarObject = Instantiate(UILogic.instance.prefabProgressFillBar);  // Instantiates a bar prefab and assigns it to our game object reference for the element's progress bar
 					progressBar = progressBarObject.GetComponentInChildren<Base.BaseFillBar2D>();  // Assigns the UI reference for the element's progress bar
 					progressBar.SetParent(this.gameObject);  // Parents the UI element to the GameElement object
 					progressBarObject.transform.localPosition = new Vector3(0, UILogic.instance.config.progressBarOffset);  // Sets the progress bar at the configuration defined position relative to the GameElement game object
@@ -130,7 +130,7 @@ namespace Game {  // The beginning of our Game namespace; as the name impluies, 
 		/// Base does nothing; callers may invoke it on any element, and only overriding types
 		/// react.
 		/// </summary>
-		public virtual void TakeDamage(float damagee) {  // Take damage!  Does nothing here; derived elements may override it.
+		public virtual void TakeDamage(float damage) {  // Take damage!  Does nothing here; derived elements may override it.
 		}
 
 		public virtual void SetTarget(GameElement t) {  // Assigns the target for the GameElement.  Does nothing here; derived elements may override it.

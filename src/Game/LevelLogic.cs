@@ -1000,8 +1000,8 @@ namespace Game
         private void SpawnDarkBarracks()
         {
             // Create darkBarracks tile
-            DarkBarracks tile = TileLogic.instance.GenerateDarkBarracksTile();
-            ai.darkBarracksTiles.Add(tile);
+            DarkBarracks darkBarracks = TileLogic.instance.GenerateDarkBarracksTile();
+            ai.darkBarracksTiles.Add(darkBarracks);
 
             // Spawn the 'enemy' on the map
             EnemyMarker marker = Instantiate(UILogic.instance.canvas.notificationPanel.enemyMarkerPrefab).GetComponent<EnemyMarker>();
@@ -1009,8 +1009,8 @@ namespace Game
 
             // The marker is given the index before the counter is incremented, so the first
             // barracks gets 0.
-            marker.SetTarget(darkBarracksSpawned, tile.parentTile, 1);
-            tile.enemyMarker = marker;
+            marker.SetTarget(darkBarracksSpawned, darkBarracks.parentTile, 1);
+            darkBarracks.enemyMarker = marker;
             
             darkBarracksSpawned++;
 
@@ -1024,7 +1024,7 @@ namespace Game
             // first.
             if (IsClassicGame() || darkBarracksSpawned == 1)
             {
-                tile.ShowTrail();
+                darkBarracks.ShowTrail();
             }
 
             // Analytics
@@ -1075,10 +1075,10 @@ namespace Game
         /// </summary>
         public float GetWinFactor()
         {
-            float prod = constructed.protectors + constructed.barracks + constructed.purifiers;
-            float enem = constructed.darkProtectors + constructed.darkBarracks;
+            float friendly = constructed.protectors + constructed.barracks + constructed.purifiers;
+            float enemy = constructed.darkProtectors + constructed.darkBarracks;
 
-            return prod - enem;
+            return friendly - enemy;
         }
 
         public bool IsClassicGame()

@@ -182,9 +182,9 @@ namespace Game{
 			if(updateDirection || target.standingTile != lastTargetTile){
 				updateDirection = false;
 				
-				List<Tile> l = TileLogic.instance.FindPathInRoad(standingTile, target.standingTile);
-				if(l != null && l.Count > 0 && l[0] != null){
-					toPos = l[0].GetPosXY() + offset;
+				List<Tile> path = TileLogic.instance.FindPathInRoad(standingTile, target.standingTile);
+				if(path != null && path.Count > 0 && path[0] != null){
+					toPos = path[0].GetPosXY() + offset;
 					direction = Utility.GetDirection(transform.position, toPos);
 					spriteRenderer.flipX = direction.x > 0;
 					// Speed is in tiles per second, scaled per axis by tile size; the absolute
@@ -197,8 +197,7 @@ namespace Game{
 				}
 			}
 			
-			Vector2 newPos;
-			newPos = new Vector2();
+			Vector2 newPos = new Vector2();
 			
 			newPos.x = Mathf.MoveTowards(transform.position.x, toPos.x, direction.x * (LevelLogic.instance.gameStarted ? Time.deltaTime : 0));
 			newPos.y = Mathf.MoveTowards(transform.position.y, toPos.y, direction.y * (LevelLogic.instance.gameStarted ? Time.deltaTime : 0));
@@ -272,9 +271,9 @@ namespace Game{
 		
 		void UpdateStandingTile(){
 			// A zero direction raycast checks the collider under the unit's position.
-			RaycastHit2D ray = Physics2D.Raycast(transform.position, Vector2.zero);
-			if(ray){
-				Tile t = ray.transform.gameObject.GetComponent<Tile>();
+			RaycastHit2D hit = Physics2D.Raycast(transform.position, Vector2.zero);
+			if(hit){
+				Tile t = hit.transform.gameObject.GetComponent<Tile>();
 				if(t != null){
 					if(t != standingTile){
 						updateDirection = true;

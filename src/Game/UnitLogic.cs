@@ -55,28 +55,28 @@ namespace Game{
 		/// </summary>
 		public void PlaceLoadedUnits(List<UnitData> unitsData){
 			if(unitsData != null){
-				GameElement go = null;
+				GameElement unit = null;
 				foreach(UnitData ud in unitsData){
 					if(ud.type == UnitType.SOLDIER){
-						go = GetSoldier(true);
-						((Soldier)go).time = ud.time;
+						unit = GetSoldier(true);
+						((Soldier)unit).time = ud.time;
 					}
 					if(ud.type == UnitType.DARK_SOLDIER){
-						go = GetDarkSoldier(true);
-						((DarkSoldier)go).time = ud.time;
+						unit = GetDarkSoldier(true);
+						((DarkSoldier)unit).time = ud.time;
 					}
 					if(ud.type == UnitType.DARK_HEAVY){
-						go = GetDarkHeavy(true);
-						((DarkHeavy)go).time = ud.time;
+						unit = GetDarkHeavy(true);
+						((DarkHeavy)unit).time = ud.time;
 					}
 					if(ud.type == UnitType.HEAVY){
-						go = GetHeavy(true);
-						((Heavy)go).time = ud.time;
+						unit = GetHeavy(true);
+						((Heavy)unit).time = ud.time;
 					}
-					go.transform.position = new Vector3(ud.posX, ud.posY, go.transform.position.z);
-					go.standingTile = TileLogic.instance.GetTile(ud.tilePosX, ud.tilePosY);
-					go.health = go.maxHealth * ud.healthPercent;
-					go.UpdateHealthBar();
+					unit.transform.position = new Vector3(ud.posX, ud.posY, unit.transform.position.z);
+					unit.standingTile = TileLogic.instance.GetTile(ud.tilePosX, ud.tilePosY);
+					unit.health = unit.maxHealth * ud.healthPercent;
+					unit.UpdateHealthBar();
 				}
 			}
 		}
