@@ -37,8 +37,7 @@ namespace Game
         public int barracks_seedersNeededEasy;
         public int barracks_seedersNeeded;
         /// <summary>
-        /// Timings and amounts for regeneration, decay and dark tile damage. The code shown does
-        /// not define their units.
+        /// Timings and amounts for regeneration, decay and dark tile damage.
         /// </summary>
         public float regeneration_wait;
         public float regeneration_cycle;
@@ -206,7 +205,7 @@ namespace Game
     /// Layout, camera, audio, notification and UI colour settings. ColorLogic reads darkColor to
     /// build darkRange.
     /// </summary>
-    [CreateAssetMenuAttribute(fileName = "ConfigUI", menuName = "Config/UI", order = 2)]
+    [CreateAssetMenu(fileName = "ConfigUI", menuName = "Config/UI", order = 2)]
     public class ConfigUI : ScriptableObject
     {
         /// <summary>

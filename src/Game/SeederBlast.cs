@@ -82,13 +82,11 @@ namespace Game
                     // skipped.
                     if (!dark && TileLogic.instance.tiles != null)
                     {
-                        int j = TileLogic.instance.tiles.Length;
-                        for (int i = 0; i < j; i++)
+                        for (int i = 0; i < TileLogic.instance.tiles.Length; i++)
                         {
-                            int k = TileLogic.instance.tiles[i].Length;
-                            for (int m = 0; m < k; m++)
+                            for (int j = 0; j < TileLogic.instance.tiles[i].Length; j++)
                             {
-                                Tile t = TileLogic.instance.tiles[i][m];
+                                Tile t = TileLogic.instance.tiles[i][j];
                                 if (t.alive && t.health < t.maxHealth && t.tag == "Friendly" && t.type != TileType.ALTAR)
                                 {
                                     if (Utility.Distance(transform.position, t.transform.position) / 70f < (time - 1.5f) / 1.5f)
