@@ -159,14 +159,14 @@ namespace Game
 			if (currentTile != null) {
 				protectorRange.SetColor2DAlpha (1);
 				protectorRange.SetPos (currentTile.GetPos ());
-				protectorRange.gameObject.TransitionIn ();
+				protectorRange.TransitionIn ();
 			} else
-				protectorRange.gameObject.TransitionOut ();
+				protectorRange.TransitionOut ();
 		}
 
 		public void HideProtectorRange ()
 		{
-			protectorRange.gameObject.TransitionOut ();
+			protectorRange.TransitionOut ();
         }
 
     }

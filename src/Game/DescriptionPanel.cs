@@ -32,7 +32,7 @@ namespace Game
 			if (descRect == null)
 				descRect = GetComponent<RectTransform>();
 
-			this.type = showType;
+			type = showType;
 
 			switch (type) {
 			case TileType.BARRACKS:
@@ -126,7 +126,7 @@ namespace Game
 			
             // Flags the click as UI so the input handling does not also treat it as a tap on the
             // map.
-            Base.BaseSingleton<InputManager>.instance.uiClicked = true;
+            InputManager.instance.uiClicked = true;
 
 			UILogic.instance.PlaySound ("click");
 			BuildMenuButton btn = UILogic.instance.canvas.buildMenu.selectedButton;

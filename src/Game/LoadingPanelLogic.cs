@@ -60,7 +60,7 @@ namespace Game
 				{
 					// Once hiding is requested, time runs ten times faster if a cycle has finished
 					// or 3 seconds have passed.
-					time += Time.deltaTime * (((tohide && (completedOnce || time > 3f))) ? 10 : 1);
+					time += Time.deltaTime * ((tohide && (completedOnce || time > 3f)) ? 10 : 1);
 					// With 3 images and timePerImage 1, image i appears once time passes i+1
 					// seconds. The cycle is complete from 3 to 4 seconds, then it restarts at 0
 					// unless hiding was requested.

@@ -248,11 +248,11 @@ namespace Game
                 selectControlsButtonEnabled = true;
                 if (settingsData.mobileInterface)
                 {
-                    selectControlsButtonImage.gameObject.SetColor2DAlpha(1);
+                    selectControlsButtonImage.SetColor2DAlpha(1);
                 }
                 else
                 {
-                    selectControlsButton.gameObject.SetColor2DAlpha(1);
+                    selectControlsButton.SetColor2DAlpha(1);
                 }                
                 selectControlsButtonText.color = new Color(gameModeSelectButtonText.color.r, gameModeSelectButtonText.color.g, gameModeSelectButtonText.color.b, 1f);
             }
@@ -261,11 +261,11 @@ namespace Game
                 selectControlsButtonEnabled = false;
                 if (settingsData.mobileInterface)
                 {
-                    selectControlsButtonImage.gameObject.SetColor2DAlpha(.2f);
+                    selectControlsButtonImage.SetColor2DAlpha(.2f);
                 }
                 else
                 {
-                    selectControlsButton.gameObject.SetColor2DAlpha(.2f);
+                    selectControlsButton.SetColor2DAlpha(.2f);
                 }
                 selectControlsButtonText.color = new Color(gameModeSelectButtonText.color.r, gameModeSelectButtonText.color.g, gameModeSelectButtonText.color.b, 0.2f);
             }
@@ -840,11 +840,11 @@ namespace Game
                 gameModeSelectButtonEnabled = true;
                 if (settingsData.mobileInterface)
                 {
-                    gameModeSelectButtonImage.gameObject.SetColor2DAlpha(1);
+                    gameModeSelectButtonImage.SetColor2DAlpha(1);
                 }
                 else
                 {
-                    gameModeSelectButton.gameObject.SetColor2DAlpha(1);
+                    gameModeSelectButton.SetColor2DAlpha(1);
                 }                
                 gameModeSelectButtonText.color = new Color(gameModeSelectButtonText.color.r, gameModeSelectButtonText.color.g, gameModeSelectButtonText.color.b, 1f);
             }
@@ -853,11 +853,11 @@ namespace Game
                 gameModeSelectButtonEnabled = false;
                 if (settingsData.mobileInterface)
                 {
-                    gameModeSelectButtonImage.gameObject.SetColor2DAlpha(.2f);
+                    gameModeSelectButtonImage.SetColor2DAlpha(.2f);
                 }
                 else
                 {
-                    gameModeSelectButton.gameObject.SetColor2DAlpha(.2f);
+                    gameModeSelectButton.SetColor2DAlpha(.2f);
                 }
                 gameModeSelectButtonText.color = new Color(gameModeSelectButtonText.color.r, gameModeSelectButtonText.color.g, gameModeSelectButtonText.color.b, 0.2f);                
             }            
@@ -1008,7 +1008,7 @@ namespace Game
         {
             InputManager.instance.uiClicked = true;
             UILogic.instance.PlaySound("click");
-            SocialManager.instance.ShowAchivements();
+            SocialManager.instance.ShowAchievements();
         }
     }
 }

@@ -325,7 +325,7 @@ namespace Game
         /// Does nothing on pc. If the user is not signed in it asks for sign-in first and shows the
         /// UI only when that worked.
         /// </summary>
-        public void ShowAchivements()
+        public void ShowAchievements()
         {
             if (!LevelLogic.instance.pc)
             {

@@ -152,19 +152,19 @@ namespace Game
                 // Unlocks use the enum's numeric order, so the TutorialStepClassic values must
                 // stay declared in tutorial order. Every step at or past a threshold keeps the
                 // structure unlocked, so skipping ahead unlocks everything before it.
-                if ((int)stepClassic >= (int)TutorialStepClassic.WATER)
+                if (stepClassic >= TutorialStepClassic.WATER)
                 {
                     LevelLogic.instance.unlockedStructures.waterExtractor = true;
                 }
-                if ((int)stepClassic >= (int)TutorialStepClassic.NUTRIENTS)
+                if (stepClassic >= TutorialStepClassic.NUTRIENTS)
                 {
                     LevelLogic.instance.unlockedStructures.nutrientsExtractor = true;
                 }
-                if ((int)stepClassic >= (int)TutorialStepClassic.PROTECTOR_DIALOG)
+                if (stepClassic >= TutorialStepClassic.PROTECTOR_DIALOG)
                 {
                     LevelLogic.instance.unlockedStructures.protector = true;
                 }
-                if ((int)stepClassic >= (int)TutorialStepClassic.SEEDER_DIALOG)
+                if (stepClassic >= TutorialStepClassic.SEEDER_DIALOG)
                 {
                     LevelLogic.instance.unlockedStructures.seeders = true;
                 }

@@ -123,7 +123,7 @@ namespace Game {
 				//transfer the enemy markers
 				canvas.notificationPanel.SetMarkers(toBeHidden.notificationPanel.enemyMarkers);
 				
-				//tranfer tutorials
+				//transfer tutorials
 				canvas.tutorialPanel.stepClassic = toBeHidden.tutorialPanel.stepClassic;
 				// Tutorial progress is copied per game mode so switching interfaces does not
 				// restart any tutorial.
