@@ -267,7 +267,7 @@ namespace Player
             panel.objectiveText = AddText("objectiveText", t, "");
             panel.bonusObjectiveText1 = AddText("bonusObjectiveText1", t, "");
             panel.bonusObjectiveText2 = AddText("bonusObjectiveText2", t, "");
-            panel.gameTime = AddText("gameTime", t, "");
+            panel.gameTimeText = AddText("gameTime", t, "");
             AddButton("Resume", t, "Continue", panel.ContinueButton);
             AddButton("PauseSound", t, "soundButtonText", "", panel.SoundButton, out panel.soundButtonText);
             AddButton("SaveQuit", t, "Save and quit", panel.SaveQuitButton);

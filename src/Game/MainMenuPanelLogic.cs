@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using System.Collections.Generic;
 using Base;
 
 namespace Game
@@ -54,8 +53,6 @@ namespace Game
 
         GameMode selectedGameMode;
 
-        static Dictionary<string, int> acs;
-
         void Awake()
         {
             // Quitting does nothing useful in a browser or in the editor, so the exit button is
@@ -101,11 +98,11 @@ namespace Game
             LevelLogic.instance.WaitQuit();
         }
 
-        public void Confirm(bool c)
+        public void Confirm(bool confirmed)
         {
             InputManager.instance.uiClicked = true;
             UILogic.instance.PlaySound("click");
-            if (c)
+            if (confirmed)
             {
                 ShowGameTypeMenu();
             }
@@ -939,7 +936,7 @@ namespace Game
             {
 
                 // On first launch, language selection is forced before any other menu.
-                bool langPan = LoadData();
+                bool firstPlay = LoadData();
 
                 continueButton.SetActive(LevelLogic.instance.gameStarted || LevelLogic.instance.loaded);
                 confirmPanel.SetActive(false);
@@ -949,7 +946,7 @@ namespace Game
                 gameTypePanel.SetActive(false);
                 TransitionIn();
 
-                if (langPan)
+                if (firstPlay)
                 {
                     ShowLanguagePanel(false);
                 }

@@ -12,7 +12,7 @@ namespace Game
         public Text bonusObjectiveText1;
         public Text bonusObjectiveText2;
         public Text soundButtonText;
-        public Text gameTime;
+        public Text gameTimeText;
 
         public GameObject confirmPanel;
 
@@ -78,7 +78,7 @@ namespace Game
                 }
 
                 // Game time is floored to whole seconds before formatting, so 75.9 is shown as 75.
-                this.gameTime.text = TextLogic.instance.PausePanel_GameTime.GetText() + BaseQuick.SecondsToTimeString(Mathf.FloorToInt(LevelLogic.instance.gameTime), false, false, true, false);
+                this.gameTimeText.text = TextLogic.instance.PausePanel_GameTime.GetText() + BaseQuick.SecondsToTimeString(Mathf.FloorToInt(LevelLogic.instance.gameTime), false, false, true, false);
 
                 // The label is read from saved settings each time the panel opens, so it matches
                 // any change made elsewhere.

@@ -88,32 +88,32 @@ namespace Game
                         // does not drift. For example, 8.02 becomes 0.02.
                         this.timeProtector -= this.maxTimeProtector;
 
-                        Tile tileP = null;
+                        Tile altarTile = null;
                         // Checks special slot 0 and then slot 1 for the first dark barracks. Each
                         // slot maps to a different altar (_1 or _3). If neither slot holds the
                         // barracks, no arrow is shown this cycle.
-                        Tile tileDB = TileLogic.instance.GetTileByName("Tile_" + MapSpecialType.DB_FIRST.ToString() + "_0");
-                        if (tileDB.type == TileType.DARK_BARRACKS)
-                        { tileP = TileLogic.instance.GetTileByName("Tile_" + TileType.ALTAR.ToString() + "_1"); }
+                        Tile darkBarracksTile = TileLogic.instance.GetTileByName("Tile_" + MapSpecialType.DB_FIRST.ToString() + "_0");
+                        if (darkBarracksTile.type == TileType.DARK_BARRACKS)
+                        { altarTile = TileLogic.instance.GetTileByName("Tile_" + TileType.ALTAR.ToString() + "_1"); }
                         else
                         {
-                            tileDB = TileLogic.instance.GetTileByName("Tile_" + MapSpecialType.DB_FIRST.ToString() + "_1");
-                            if (tileDB.type == TileType.DARK_BARRACKS)
-                            { tileP = TileLogic.instance.GetTileByName("Tile_" + TileType.ALTAR.ToString() + "_3"); }
+                            darkBarracksTile = TileLogic.instance.GetTileByName("Tile_" + MapSpecialType.DB_FIRST.ToString() + "_1");
+                            if (darkBarracksTile.type == TileType.DARK_BARRACKS)
+                            { altarTile = TileLogic.instance.GetTileByName("Tile_" + TileType.ALTAR.ToString() + "_3"); }
                         }
-                        if (tileP != null)
+                        if (altarTile != null)
                         {
                             // Half the map width decides the arrow's side. With tilesX 10, w is 5:
                             // an altar at x 4 gets the arrow at x 3, and an altar at x 5 or more
                             // gets it at posY + 1.
                             int w = LevelLogic.instance.config.tilesX / 2;
-                            if (tileP.posX < w)
+                            if (altarTile.posX < w)
                             {
-                                this.SetArrowPos(this.protectorArrow, TileLogic.instance.GetTile(tileP.posX - 1, tileP.posY));
+                                this.SetArrowPos(this.protectorArrow, TileLogic.instance.GetTile(altarTile.posX - 1, altarTile.posY));
                             }
                             else
                             {
-                                this.SetArrowPos(this.protectorArrow, TileLogic.instance.GetTile(tileP.posX, tileP.posY + 1));
+                                this.SetArrowPos(this.protectorArrow, TileLogic.instance.GetTile(altarTile.posX, altarTile.posY + 1));
                             }
                         }
                     }

@@ -123,8 +123,8 @@ namespace Game
             currentLanguage = newLanguage;
             // FindObjectsOfType skips inactive objects, so labels under hidden panels are not
             // refreshed here.
-            TextLabel[] textLabel = FindObjectsOfType<TextLabel>();
-            foreach (TextLabel tl in textLabel)
+            TextLabel[] textLabels = FindObjectsOfType<TextLabel>();
+            foreach (TextLabel tl in textLabels)
             {
                 tl.UpdateText();
             }

@@ -259,17 +259,17 @@ namespace Game
         /// <summary>
         /// Activates the build menu arrow
         /// </summary>
-        private void ActivateBuildArrow(GameObject ob)
+        private void ActivateBuildArrow(GameObject arrow)
         {
-            if (!ob.activeSelf)
+            if (!arrow.activeSelf)
             {
-                ob.TransitionIn();
-                ob.GetComponentInChildren<Animator>().SetTrigger("Reset");
+                arrow.TransitionIn();
+                arrow.GetComponentInChildren<Animator>().SetTrigger("Reset");
             }
         }
 
         /// <summary>
-        /// GameMode values not listed here leave the previous intro text in place.
+        /// Sets the intro text for the current game mode.
         /// </summary>
         private void SetIntroTexts()
         {
@@ -544,8 +544,8 @@ namespace Game
                             protectorPanel.TransitionIn();
 
                             // Any running effect is stopped before restarting, so repeated
-                            // openings do not stack flashes. The flash lasts 3 with a 1.5 value
-                            // and then fades the alert out.
+                            // openings do not stack flashes. The alert flashes 3 times, 1.5
+                            // seconds each, and then fades out.
                             if (protectorAlert.GetComponent<BaseSimpleEffectsUI>() != null)
                             {
                                 protectorAlert.GetComponent<BaseSimpleEffectsUI>().Stop();
@@ -569,8 +569,8 @@ namespace Game
                             // Easy difficulty uses its own seeder requirement. The same choice is
                             // repeated for the SEEDER panel, so both messages show the same
                             // number.
-                            int x = LevelLogic.instance.IsEasyDifficulty() ? LevelLogic.instance.config.barracks_seedersNeededEasy : LevelLogic.instance.config.barracks_seedersNeeded;
-                            seederDialogMessage.text = TextLogic.instance.TutorialSeeder_Dialog_Message.GetText().Replace("$1", x.ToString());
+                            int seedersNeeded = LevelLogic.instance.IsEasyDifficulty() ? LevelLogic.instance.config.barracks_seedersNeededEasy : LevelLogic.instance.config.barracks_seedersNeeded;
+                            seederDialogMessage.text = TextLogic.instance.TutorialSeeder_Dialog_Message.GetText().Replace("$1", seedersNeeded.ToString());
 
                             seederDialogPanel.TransitionIn();
                             UILogic.instance.reminderPanel.Show(true);
@@ -580,8 +580,8 @@ namespace Game
                     {
                         if (!seederPanel.activeSelf)
                         {
-                            int x = LevelLogic.instance.IsEasyDifficulty() ? LevelLogic.instance.config.barracks_seedersNeededEasy : LevelLogic.instance.config.barracks_seedersNeeded;
-                            seederMessage.text = TextLogic.instance.TutorialSeeder_Message.GetText().Replace("$1", x.ToString());
+                            int seedersNeeded = LevelLogic.instance.IsEasyDifficulty() ? LevelLogic.instance.config.barracks_seedersNeededEasy : LevelLogic.instance.config.barracks_seedersNeeded;
+                            seederMessage.text = TextLogic.instance.TutorialSeeder_Message.GetText().Replace("$1", seedersNeeded.ToString());
 
                             seederPanel.TransitionIn();
 
